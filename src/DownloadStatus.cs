@@ -1,0 +1,14 @@
+namespace Wellara.FeedViewer 
+{
+    /// <summary>
+    /// Status of downloader.
+    /// </summary>
+    internal enum DownloadStatus 
+    {
+        /// <summary>
+        /// Set while a download is still running; Finished once it completes.
+        /// </summary>
+        InProgress, 
+        Finished 
+    }
+}
