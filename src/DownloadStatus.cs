@@ -5,6 +5,7 @@ namespace Wellara.FeedViewer
     /// </summary>
     internal enum DownloadStatus 
     {
+        Idle,
         /// <summary>
         /// Set while a download is still running; Finished once it completes.
         /// </summary>

@@ -5,6 +5,7 @@ using System.Text;
 using System.Web;
 using System.Xml;
 using HtmlAgilityPack;
+using HtmlDocument = HtmlAgilityPack.HtmlDocument;
 using System.Windows.Forms;
 using System.IO;
 

@@ -235,7 +235,7 @@ namespace Wellara.FeedViewer
 
                     if (erase)
                     {
-                        this.Delete(i);        
+                        this.Delete(this.inbox, i);        
                     }
                     else
                     {
@@ -247,15 +247,15 @@ namespace Wellara.FeedViewer
             this.StateChangedCheckDelete();
         }
 
-        private void Delete(int index)
+        private void Delete(List<Headline> list, int index)
         {
-            this.inbox.RemoveAt(index);
+            list.RemoveAt(index);
 
             lock (this.loopSync)
             {
-                // Keeps the rotation on the same item after an earlier removal: loop 3 with index
-                // 1 removed becomes 2.
-                if (this.loop >= index)
+                // Keeps the rotation on the same item after an earlier removal from the rotated
+                // list: loop 3 with index 1 removed becomes 2.
+                if (this.loop >= index && (list == this.inbox || this.inbox.Count == 0))
                 {
                     this.loop--;
                 }
@@ -307,11 +307,12 @@ namespace Wellara.FeedViewer
         {
             lock (syncRoot)
             {
-                for (int i = 0; i < this.inbox.Count; i++)
+                foreach (var list in new[] { this.inbox, this.lowInbox })
+                for (int i = 0; i < list.Count; i++)
                 {
-                    if (this.inbox[i].FeedURL == feedUrl)
+                    if (list[i].FeedURL == feedUrl)
                     {
-                        this.Delete(i);
+                        this.Delete(list, i);
                         // Steps back because the removal shifted the next item into i.
                         i--;
                     }
@@ -351,11 +352,14 @@ namespace Wellara.FeedViewer
             List<Headline> intersect;
             lock (syncRoot)
             {
-                intersect = Misc.Intersect(headlines, this.inbox);
-                while (intersect.Count > 0)
+                foreach (var list in new[] { this.inbox, this.lowInbox })
                 {
-                    this.inbox.Remove(intersect[0]);
-                    intersect.RemoveAt(0);
+                    intersect = Misc.Intersect(headlines, list);
+                    while (intersect.Count > 0)
+                    {
+                        this.Delete(list, list.IndexOf(intersect[0]));
+                        intersect.RemoveAt(0);
+                    }
                 }
             }
 

@@ -287,7 +287,7 @@ namespace Wellara.FeedViewer
         {
             if (NetworkInterface.GetIsNetworkAvailable())
             {
-                var pings = new[] { "18.70.0.160", "18.71.0.151", "18.72.0.3" };
+                var pings = (Environment.GetEnvironmentVariable("FEEDVIEWER_PING") ?? "18.70.0.160,18.71.0.151,18.72.0.3").Split(',');
                 var timeout = 10000;
 
                 // try to ping

@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 
-namespace Wellara.FeedViewer
+namespace Wellara.FeedViewer.Main
 {
     /// <summary>
     /// Not a control: it paints and hit-tests inside its parent's client area, so Location and Size

@@ -119,9 +119,10 @@ namespace Wellara.FeedViewer
             serializer.Serialize(writer, s);
             string sser = writer.ToString();
 
-            // 49 = <?xml version=\1.0\ encoding=\utf-16\?><string xmlns:xsi=\\http://www.w3.org/2001/XMLSchema-instance\ xmlns:xsd=\\http://www.w3.org/2001/XMLSchema\>
-            // 9 = </string>
-            return sser.Substring(49, sser.Length - 49 - 9);
+            // The value starts after the <string ...> start tag, whatever line break and
+            // namespace attributes precede it; 9 = </string>
+            int start = sser.IndexOf('>', sser.IndexOf("<string")) + 1;
+            return sser.Substring(start, sser.Length - start - 9);
         }
 
 
@@ -535,11 +536,10 @@ namespace Wellara.FeedViewer
                         // the old one.
                         Subscription.Instance.Load(temp);
 
-                        // WindowPosition is always set once the root is "settings", even without
-                        // windowX or windowY options; a missing coordinate stays int.MinValue, so
-                        // callers must treat that value as "no saved position". x and y are never
-                        // null here, so .Value cannot throw.
-                        this.WindowPosition = new Point(x.Value, y.Value);
+                        // WindowPosition is set only when both windowX and windowY were read; a
+                        // missing coordinate stays int.MinValue and means "no saved position".
+                        if (x != int.MinValue && y != int.MinValue)
+                            this.WindowPosition = new Point(x.Value, y.Value);
                     }
                 }
             }

@@ -5,6 +5,7 @@ using System.IO;
 using Ionic.Zip;
 using System.Security.Permissions;
 using HtmlAgilityPack;
+using HtmlDocument = HtmlAgilityPack.HtmlDocument;
 using System.Text.RegularExpressions;
 
 namespace Wellara.FeedViewer

@@ -1,4 +1,3 @@
-using Wellara.FeedViewer.Headlines;
 
 namespace Wellara.FeedViewer.Main
 {

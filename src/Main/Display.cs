@@ -1,12 +1,7 @@
 using System;
 using System.Windows.Forms;
-using Wellara.FeedViewer.Cleanup;
 using System.Drawing;
-using Wellara.FeedViewer.Feeding;
-using Wellara.FeedViewer.Headlines;
-using Wellara.FeedViewer.Headlines.Icons;
 using Wellara.FeedViewer.Preferences;
-using Wellara.FeedViewer.Settings;
 
 namespace Wellara.FeedViewer.Main
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using Wellara.FeedViewer.Settings;
 using Wellara.FeedViewer.Main;
 
 namespace Wellara.FeedViewer.Preferences
