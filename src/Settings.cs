@@ -777,7 +777,7 @@ namespace Wellara.FeedViewer
             {
                 return Path.Combine(
                                         Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
-                                        @"Feed Viewer\settings.xml");
+                                        "Feed Viewer", "settings.xml");
             }
         }
 

@@ -29,6 +29,7 @@ namespace Wellara.FeedViewer.Tests
             Directory.CreateDirectory(Scratch);
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Scratch);
             Environment.SetEnvironmentVariable("FEEDVIEWER_PING", "127.0.0.1");
+            Environment.SetEnvironmentVariable("FEEDS_STORE", Path.Combine(Scratch, "feeds-store.xml"));
             Environment.SetEnvironmentVariable("BROWSER_LOG", Path.Combine(Scratch, "browser.log"));
             Environment.SetEnvironmentVariable("PATH", Path.Combine(Root, "stubs", "bin") + ":" + Environment.GetEnvironmentVariable("PATH"));
             AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { if (web != null && !web.HasExited) web.Kill(); } catch { } };
@@ -36,20 +37,21 @@ namespace Wellara.FeedViewer.Tests
 
         static string FindRoot()
         {
-            var dir = Path.GetDirectoryName(typeof(TestHost).Assembly.Location);
-            while (!Directory.Exists(Path.Combine(dir, "stubs")))
-                dir = Path.GetDirectoryName(dir);
-            return dir;
+            foreach (var metadata in typeof(TestHost).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>())
+                if (metadata.Key == "Root")
+                    return Path.GetFullPath(metadata.Value);
+            throw new InvalidOperationException("no Root metadata");
         }
 
         /// <summary>
-        /// Forgets every singleton and the settings file, so the next call builds the program's
-        /// state anew from an empty settings folder.
+        /// Forgets every singleton, the Windows feed list's store and (unless told otherwise) the
+        /// settings file, so the next call builds the program's state anew.
         /// </summary>
-        internal static void Reset()
+        internal static void Reset(bool deleteSettings = true)
         {
-            if (File.Exists(Settings.SettingsFile))
+            if (deleteSettings && File.Exists(Settings.SettingsFile))
                 File.Delete(Settings.SettingsFile);
+            File.Delete(Environment.GetEnvironmentVariable("FEEDS_STORE"));
             foreach (var type in typeof(Kernel).Assembly.GetTypes())
             {
                 var field = type.GetField("instance", BindingFlags.Static | BindingFlags.NonPublic);
