@@ -117,6 +117,8 @@ namespace Wellara.FeedViewer
 			}
 			else {
 				char[] closings = GetClosings();
+				// A bare value ending the text (last in an object or array) gets a terminator.
+				if (data.IndexOfAny(closings) < 0) data += ",";
 				for (; first + i < data.Length; i++) {
 					char c = data[first + i];
 					if (Contains(c, closings)) {
@@ -126,8 +128,7 @@ namespace Wellara.FeedViewer
 					}
 				}
 			}
-			// This throws when no closing delimiter or terminator is found in the rest of the
-			// text.
+			// This throws when no closing delimiter is found in the rest of the text.
 			if (expression == null) {
 				throw new Exception();
 			}

@@ -373,7 +373,8 @@ namespace Wellara.FeedViewer
         {
             try
             {
-                var psi = new ProcessStartInfo(url);
+                // Mono's shell execute fails on Linux, so there the browser is xdg-open itself.
+                var psi = Type.GetType("Mono.Runtime") != null ? new ProcessStartInfo("xdg-open", "\"" + url + "\"") { UseShellExecute = false } : new ProcessStartInfo(url);
                 Process.Start(psi);
                 return true;
             }

@@ -123,6 +123,7 @@ namespace Wellara.FeedViewer.Main
                 Wellara.FeedViewer.Update.Instance.NewVersionAvailable +=update_NewVersionAvailable;
 
                 Client.Instance.Warning += Notify;
+                Client.Instance.Notify += Notify;
                 Client.Instance.HeadlinesUploaded += Instance_HeadlinesUploaded;
 
                 GoogleReader.Instance.ErrorOccured += GoogleReader_ErrorOccured;

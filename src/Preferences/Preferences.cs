@@ -86,6 +86,8 @@ namespace Wellara.FeedViewer.Preferences
             feed.Name = "feed";
             feed.Size = new Size (508, 230);
             feed.TabIndex = 8;
+            // Raised on the import thread, so the download runs off the UI thread.
+            feed.FeedsDownloadRequest += (sender, e) => Kernel.Instance.InitializeFeeds ();
             // 
             // help
             // 
@@ -107,6 +109,7 @@ namespace Wellara.FeedViewer.Preferences
             sync.Name = "sync";
             sync.Size = new Size (508, 230);
             sync.TabIndex = 10;
+            sync.UpdateFeedList += Sync_UpdateFeedList;
             // 
             // skin
             // 

@@ -80,7 +80,7 @@ namespace Wellara.FeedViewer.Sync
         /// Seegrované url adresy příspěvků a používá se jako mezipaměť ID.
         /// </summary>
         private SortedDictionary<Uri, int> identificators =
-                                                new SortedDictionary<Uri, int>(new Sync.UrlComparer());
+                                                new SortedDictionary<Uri, int>(new UrlComparer());
 
         #region Servisní funkce
 
@@ -323,10 +323,8 @@ namespace Wellara.FeedViewer.Sync
                 }
                 subscription += "</subscription>";
                 SetSubscribedFeeds(subscription);
-                if (Settings.Instance.ShowApplicationEvents)
+                if (Settings.Instance.ShowApplicationEvents && Notify != null)
                 {
-                    // The Notify event is raised here without a null check, unlike the other
-                    // places that raise it.
                     Notify(NotifyLevel.Notify, Client.Name, Misc.Text(40));
                 }
             }

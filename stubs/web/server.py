@@ -19,9 +19,9 @@ HOSTS = {
     'sync-service.example': 'sync',
     'www.google.com': 'google',
     'api.twitter.com': 'twitter',
-    'feedviewer.wellara.net': 'site',
-    'feedback.example': 'site',
-    'feedviewer.example': 'site',
+    'feedviewer.wellara.net': 'website',
+    'feedback.example': 'website',
+    'feedviewer.example': 'website',
 }
 
 

@@ -120,15 +120,15 @@ namespace Wellara.FeedViewer.Tests
         public void LeftClickOpensTheHeadlineAndMarksItRead()
         {
             var site = TestHost.Serve("click.xml", TestHost.Rss("Click", "http://click.example/", "one"));
-            File.Delete(Environment.GetEnvironmentVariable("BROWSER_LOG"));
+            File.Delete(TestHost.BrowserLog);
             using (var main = Start(null, new Uri(site + "click.xml")))
             {
                 var reader = Field<Display>(main, "display").Reader;
                 TestHost.WaitFor(() => reader.Visible && Inbox.Instance.Count == 1);
                 Call(reader, typeof(Control), "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, 10, 10, 0));
                 Call(reader, typeof(Control), "OnMouseClick", new MouseEventArgs(MouseButtons.Left, 1, 10, 10, 0));
-                TestHost.WaitFor(() => File.Exists(Environment.GetEnvironmentVariable("BROWSER_LOG")));
-                Assert.Contains("http://click.example/one", File.ReadAllText(Environment.GetEnvironmentVariable("BROWSER_LOG")));
+                TestHost.WaitFor(() => File.Exists(TestHost.BrowserLog));
+                Assert.Contains("http://click.example/one", File.ReadAllText(TestHost.BrowserLog));
                 Assert.True(Read.Instance.IsRead(new Uri("http://click.example/one")));
                 Assert.Equal(0, Inbox.Instance.Count);
             }
@@ -221,7 +221,7 @@ namespace Wellara.FeedViewer.Tests
         [Fact]
         public void TrayMenuAndKeysDoWhatTheySay()
         {
-            File.Delete(Environment.GetEnvironmentVariable("BROWSER_LOG"));
+            File.Delete(TestHost.BrowserLog);
             using (var main = Start(null))
             {
                 var tray = Field<NotifyIcon>(main, "tray");
@@ -234,10 +234,10 @@ namespace Wellara.FeedViewer.Tests
                 Item(11).PerformClick();
                 Assert.True(Field<Form>(main, "preferences").Visible);
                 Call(main, typeof(Main.Main), "Main_KeyUp", main, new KeyEventArgs(Keys.F1));
-                TestHost.WaitFor(() => File.Exists(Environment.GetEnvironmentVariable("BROWSER_LOG")));
-                Assert.Contains("http://feedviewer.example/help/", File.ReadAllText(Environment.GetEnvironmentVariable("BROWSER_LOG")));
+                TestHost.WaitFor(() => File.Exists(TestHost.BrowserLog));
+                Assert.Contains("http://feedviewer.example/help/", File.ReadAllText(TestHost.BrowserLog));
                 Call(main, typeof(Main.Main), "Main_KeyUp", main, new KeyEventArgs(Keys.Escape));
-                Assert.True(main.IsDisposed || !main.Visible);
+                TestHost.WaitFor(() => main.IsDisposed);
             }
         }
     }

@@ -21,6 +21,7 @@ namespace Wellara.FeedViewer.Tests
     {
         internal static readonly string Root = FindRoot();
         internal static readonly string Scratch = Path.Combine(Path.GetTempPath(), "feedviewer-tests-" + Process.GetCurrentProcess().Id);
+        internal static readonly string BrowserLog = Path.Combine(Scratch, "browser.log");
         static Process web;
         static int webPort;
 
@@ -30,9 +31,8 @@ namespace Wellara.FeedViewer.Tests
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Scratch);
             Environment.SetEnvironmentVariable("FEEDVIEWER_PING", "127.0.0.1");
             Environment.SetEnvironmentVariable("FEEDS_STORE", Path.Combine(Scratch, "feeds-store.xml"));
-            Environment.SetEnvironmentVariable("BROWSER_LOG", Path.Combine(Scratch, "browser.log"));
+            Environment.SetEnvironmentVariable("BROWSER_LOG", BrowserLog);
             Environment.SetEnvironmentVariable("PATH", Path.Combine(Root, "stubs", "bin") + ":" + Environment.GetEnvironmentVariable("PATH"));
-            AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { if (web != null && !web.HasExited) web.Kill(); } catch { } };
         }
 
         static string FindRoot()
@@ -69,7 +69,7 @@ namespace Wellara.FeedViewer.Tests
             if (web == null)
             {
                 webPort = FreePort();
-                web = Process.Start(new ProcessStartInfo("python3", string.Format("\"{0}\" {1}", Path.Combine(Root, "stubs", "web", "server.py"), webPort))
+                web = Process.Start(new ProcessStartInfo("timeout", string.Format("1800 python3 \"{0}\" {1}", Path.Combine(Root, "stubs", "web", "server.py"), webPort))
                 {
                     UseShellExecute = false,
                     EnvironmentVariables = { { "FEEDBACK_LOG", Path.Combine(Scratch, "feedback.log") } }
