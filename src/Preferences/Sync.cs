@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
@@ -13,21 +14,21 @@ namespace Wellara.FeedViewer.Preferences
     /// </summary>
     sealed class Sync : PreferencesControl
     {
-        private System.Windows.Forms.GroupBox groupAccount;
-        private System.Windows.Forms.Label labelUserName;
-        private System.Windows.Forms.TextBox textUserName;
-        private System.Windows.Forms.Label labelPassword;
-        private System.Windows.Forms.TextBox textPassword;
-        private System.Windows.Forms.Button buttonSignIn;
-        private System.Windows.Forms.Button buttonCreate;
-        private System.Windows.Forms.Button buttonSignOut;
-        private System.Windows.Forms.Label labelState;
-        private System.Windows.Forms.Label labelResult;
-        private System.Windows.Forms.GroupBox groupPassword;
-        private System.Windows.Forms.Label labelNewPassword;
-        private System.Windows.Forms.TextBox textNewPassword;
-        private System.Windows.Forms.Button buttonChangePassword;
-        private System.Windows.Forms.Label labelInfo;
+        private GroupBox groupAccount;
+        private Label labelUserName;
+        private TextBox textUserName;
+        private Label labelPassword;
+        private TextBox textPassword;
+        private Button buttonSignIn;
+        private Button buttonCreate;
+        private Button buttonSignOut;
+        private Label labelState;
+        private Label labelResult;
+        private GroupBox groupPassword;
+        private Label labelNewPassword;
+        private TextBox textNewPassword;
+        private Button buttonChangePassword;
+        private Label labelInfo;
 
         /// <summary>
         /// Raised on the UI thread after a sync has replaced the subscriptions.
@@ -47,21 +48,21 @@ namespace Wellara.FeedViewer.Preferences
 
         private void InitializeComponent()
         {
-            this.groupAccount = new System.Windows.Forms.GroupBox();
-            this.labelUserName = new System.Windows.Forms.Label();
-            this.textUserName = new System.Windows.Forms.TextBox();
-            this.labelPassword = new System.Windows.Forms.Label();
-            this.textPassword = new System.Windows.Forms.TextBox();
-            this.buttonSignIn = new System.Windows.Forms.Button();
-            this.buttonCreate = new System.Windows.Forms.Button();
-            this.buttonSignOut = new System.Windows.Forms.Button();
-            this.labelState = new System.Windows.Forms.Label();
-            this.labelResult = new System.Windows.Forms.Label();
-            this.groupPassword = new System.Windows.Forms.GroupBox();
-            this.labelNewPassword = new System.Windows.Forms.Label();
-            this.textNewPassword = new System.Windows.Forms.TextBox();
-            this.buttonChangePassword = new System.Windows.Forms.Button();
-            this.labelInfo = new System.Windows.Forms.Label();
+            this.groupAccount = new GroupBox();
+            this.labelUserName = new Label();
+            this.textUserName = new TextBox();
+            this.labelPassword = new Label();
+            this.textPassword = new TextBox();
+            this.buttonSignIn = new Button();
+            this.buttonCreate = new Button();
+            this.buttonSignOut = new Button();
+            this.labelState = new Label();
+            this.labelResult = new Label();
+            this.groupPassword = new GroupBox();
+            this.labelNewPassword = new Label();
+            this.textNewPassword = new TextBox();
+            this.buttonChangePassword = new Button();
+            this.labelInfo = new Label();
             this.groupAccount.SuspendLayout();
             this.groupPassword.SuspendLayout();
             this.SuspendLayout();
@@ -77,9 +78,9 @@ namespace Wellara.FeedViewer.Preferences
             this.groupAccount.Controls.Add(this.buttonSignOut);
             this.groupAccount.Controls.Add(this.labelState);
             this.groupAccount.Controls.Add(this.labelResult);
-            this.groupAccount.Location = new System.Drawing.Point(9, 7);
+            this.groupAccount.Location = new Point(9, 7);
             this.groupAccount.Name = "groupAccount";
-            this.groupAccount.Size = new System.Drawing.Size(491, 118);
+            this.groupAccount.Size = new Size(491, 118);
             this.groupAccount.TabIndex = 0;
             this.groupAccount.TabStop = false;
             this.groupAccount.Text = "Account";
@@ -87,71 +88,71 @@ namespace Wellara.FeedViewer.Preferences
             // labelUserName
             // 
             this.labelUserName.AutoSize = true;
-            this.labelUserName.Location = new System.Drawing.Point(6, 22);
+            this.labelUserName.Location = new Point(6, 22);
             this.labelUserName.Name = "labelUserName";
             this.labelUserName.Text = "User name:";
             // 
             // textUserName
             // 
-            this.textUserName.Location = new System.Drawing.Point(100, 19);
+            this.textUserName.Location = new Point(100, 19);
             this.textUserName.Name = "textUserName";
-            this.textUserName.Size = new System.Drawing.Size(150, 20);
+            this.textUserName.Size = new Size(150, 20);
             this.textUserName.TabIndex = 0;
-            this.textUserName.TextChanged += new System.EventHandler(this.text_TextChanged);
+            this.textUserName.TextChanged += new EventHandler(this.text_TextChanged);
             // 
             // labelPassword
             // 
             this.labelPassword.AutoSize = true;
-            this.labelPassword.Location = new System.Drawing.Point(6, 48);
+            this.labelPassword.Location = new Point(6, 48);
             this.labelPassword.Name = "labelPassword";
             this.labelPassword.Text = "Password:";
             // 
             // textPassword
             // 
-            this.textPassword.Location = new System.Drawing.Point(100, 45);
+            this.textPassword.Location = new Point(100, 45);
             this.textPassword.Name = "textPassword";
-            this.textPassword.Size = new System.Drawing.Size(150, 20);
+            this.textPassword.Size = new Size(150, 20);
             this.textPassword.TabIndex = 1;
             this.textPassword.UseSystemPasswordChar = true;
-            this.textPassword.TextChanged += new System.EventHandler(this.text_TextChanged);
+            this.textPassword.TextChanged += new EventHandler(this.text_TextChanged);
             // 
             // buttonSignIn
             // 
-            this.buttonSignIn.Location = new System.Drawing.Point(260, 17);
+            this.buttonSignIn.Location = new Point(260, 17);
             this.buttonSignIn.Name = "buttonSignIn";
-            this.buttonSignIn.Size = new System.Drawing.Size(110, 23);
+            this.buttonSignIn.Size = new Size(110, 23);
             this.buttonSignIn.TabIndex = 2;
             this.buttonSignIn.Text = "Sign in";
-            this.buttonSignIn.Click += new System.EventHandler(this.buttonSignIn_Click);
+            this.buttonSignIn.Click += new EventHandler(this.buttonSignIn_Click);
             // 
             // buttonCreate
             // 
-            this.buttonCreate.Location = new System.Drawing.Point(376, 17);
+            this.buttonCreate.Location = new Point(376, 17);
             this.buttonCreate.Name = "buttonCreate";
-            this.buttonCreate.Size = new System.Drawing.Size(110, 23);
+            this.buttonCreate.Size = new Size(110, 23);
             this.buttonCreate.TabIndex = 3;
             this.buttonCreate.Text = "Create account";
-            this.buttonCreate.Click += new System.EventHandler(this.buttonCreate_Click);
+            this.buttonCreate.Click += new EventHandler(this.buttonCreate_Click);
             // 
             // buttonSignOut
             // 
-            this.buttonSignOut.Location = new System.Drawing.Point(260, 43);
+            this.buttonSignOut.Location = new Point(260, 43);
             this.buttonSignOut.Name = "buttonSignOut";
-            this.buttonSignOut.Size = new System.Drawing.Size(110, 23);
+            this.buttonSignOut.Size = new Size(110, 23);
             this.buttonSignOut.TabIndex = 4;
             this.buttonSignOut.Text = "Sign out";
-            this.buttonSignOut.Click += new System.EventHandler(this.buttonSignOut_Click);
+            this.buttonSignOut.Click += new EventHandler(this.buttonSignOut_Click);
             // 
             // labelState
             // 
             this.labelState.AutoSize = true;
-            this.labelState.Location = new System.Drawing.Point(6, 76);
+            this.labelState.Location = new Point(6, 76);
             this.labelState.Name = "labelState";
             // 
             // labelResult
             // 
             this.labelResult.AutoSize = true;
-            this.labelResult.Location = new System.Drawing.Point(6, 96);
+            this.labelResult.Location = new Point(6, 96);
             this.labelResult.Name = "labelResult";
             // 
             // groupPassword
@@ -159,9 +160,9 @@ namespace Wellara.FeedViewer.Preferences
             this.groupPassword.Controls.Add(this.labelNewPassword);
             this.groupPassword.Controls.Add(this.textNewPassword);
             this.groupPassword.Controls.Add(this.buttonChangePassword);
-            this.groupPassword.Location = new System.Drawing.Point(9, 131);
+            this.groupPassword.Location = new Point(9, 131);
             this.groupPassword.Name = "groupPassword";
-            this.groupPassword.Size = new System.Drawing.Size(491, 50);
+            this.groupPassword.Size = new Size(491, 50);
             this.groupPassword.TabIndex = 1;
             this.groupPassword.TabStop = false;
             this.groupPassword.Text = "Change password";
@@ -169,38 +170,38 @@ namespace Wellara.FeedViewer.Preferences
             // labelNewPassword
             // 
             this.labelNewPassword.AutoSize = true;
-            this.labelNewPassword.Location = new System.Drawing.Point(6, 22);
+            this.labelNewPassword.Location = new Point(6, 22);
             this.labelNewPassword.Name = "labelNewPassword";
             this.labelNewPassword.Text = "New password:";
             // 
             // textNewPassword
             // 
-            this.textNewPassword.Location = new System.Drawing.Point(100, 19);
+            this.textNewPassword.Location = new Point(100, 19);
             this.textNewPassword.Name = "textNewPassword";
-            this.textNewPassword.Size = new System.Drawing.Size(150, 20);
+            this.textNewPassword.Size = new Size(150, 20);
             this.textNewPassword.TabIndex = 0;
             this.textNewPassword.UseSystemPasswordChar = true;
-            this.textNewPassword.TextChanged += new System.EventHandler(this.text_TextChanged);
+            this.textNewPassword.TextChanged += new EventHandler(this.text_TextChanged);
             // 
             // buttonChangePassword
             // 
-            this.buttonChangePassword.Location = new System.Drawing.Point(260, 17);
+            this.buttonChangePassword.Location = new Point(260, 17);
             this.buttonChangePassword.Name = "buttonChangePassword";
-            this.buttonChangePassword.Size = new System.Drawing.Size(110, 23);
+            this.buttonChangePassword.Size = new Size(110, 23);
             this.buttonChangePassword.TabIndex = 1;
             this.buttonChangePassword.Text = "Change";
-            this.buttonChangePassword.Click += new System.EventHandler(this.buttonChangePassword_Click);
+            this.buttonChangePassword.Click += new EventHandler(this.buttonChangePassword_Click);
             // 
             // labelInfo
             // 
             this.labelInfo.AutoSize = true;
-            this.labelInfo.Location = new System.Drawing.Point(15, 195);
+            this.labelInfo.Location = new Point(15, 195);
             this.labelInfo.Name = "labelInfo";
             // 
             // Sync
             // 
-            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
-            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            this.AutoScaleDimensions = new SizeF(6F, 13F);
+            this.AutoScaleMode = AutoScaleMode.Font;
             this.Controls.Add(this.groupAccount);
             this.Controls.Add(this.groupPassword);
             this.Controls.Add(this.labelInfo);

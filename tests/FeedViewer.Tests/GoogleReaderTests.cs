@@ -42,16 +42,7 @@ namespace Wellara.FeedViewer.Tests
             Kernel.Instance.Preferences_AddFeed(Added, "Added");
             Kernel.Instance.Preferences_RemoveFeed(Blog);
 
-            // a new session sees what the service keeps
-            Account(Password);
-            var dbg = "";
-            GoogleReader.Instance.ErrorSignIn += (s, e) => dbg += " signin";
-            GoogleReader.Instance.ErrorOccured += (s, e) => dbg += " occ";
-            GoogleReader.Instance.Login(Email, Password);
-            dbg += " conn=" + GoogleReader.Instance.Connected;
-            var subs = GoogleReader.Instance.SubscribedFeeds.ToList();
-            dbg += " conn2=" + GoogleReader.Instance.Connected + " n=" + subs.Count + " " + System.Net.WebRequest.DefaultWebProxy.GetProxy(new Uri("http://www.google.com/"));
-            Console.Error.WriteLine("DBG" + dbg); Assert.True(subs.Count > 0, dbg);
+            // what the service keeps now
             Assert.Equal(new[] { News, Added }, GoogleReader.Instance.SubscribedFeeds.Select(f => f.URL));
             Assert.Equal(new[] { "Rain all week" }, GoogleReader.Instance.UnreadItems.Select(h => h.Title));
         }

@@ -60,7 +60,7 @@ namespace Wellara.FeedViewer.Tests
                 Assert.Equal(Misc.Text(40), Click(panel, "buttonCreate", user, "secret"));
                 Assert.Equal(user, Settings.Instance.SpacesUserName);
                 Assert.Equal(Hash("secret"), Settings.Instance.SpacesPasswordHash);
-                Assert.Contains(a.ToString(), service.GetSubscribedFeeds(user, Hash("secret")));
+                TestHost.WaitFor(() => service.GetSubscribedFeeds(user, Hash("secret")).Contains(a.ToString()));
                 Assert.Equal("The account could not be created", Click(panel, "buttonCreate"));
 
                 Click(panel, "buttonSignOut");

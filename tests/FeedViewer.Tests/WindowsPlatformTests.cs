@@ -41,7 +41,7 @@ namespace Wellara.FeedViewer.Tests
             File.WriteAllText(store, feeds.ToString());
         }
 
-        // The program started with the given feeds on the given store, sharing the Windows feed list.
+        // The program started as it starts, with the feed subscribed and the store holding the feeds.
         void Start(Uri feed, XElement feeds)
         {
             MainTests.Prepare(feed);
@@ -51,9 +51,10 @@ namespace Wellara.FeedViewer.Tests
             TestHost.WaitFor(() => Kernel.Instance.DownloadStatus == DownloadStatus.Finished);
         }
 
+        // The inbox's headlines from the store, leaving out any that other tests' threads still add.
         static string[] Titles()
         {
-            return Inbox.Instance.Select(h => h.Title).OrderBy(t => t).ToArray();
+            return Inbox.Instance.Where(h => h.URL.Host == "win.example").Select(h => h.Title).OrderBy(t => t).ToArray();
         }
 
         [Fact]
@@ -75,7 +76,7 @@ namespace Wellara.FeedViewer.Tests
             stored = XElement.Load(store);
             stored.Descendants("item").Single(i => (string)i.Attribute("title") == "next").SetAttributeValue("read", true);
             Write(stored);
-            TestHost.WaitFor(() => Inbox.Instance.Count == 0);
+            TestHost.WaitFor(() => Titles().Length == 0);
         }
 
         [Fact]
@@ -87,8 +88,8 @@ namespace Wellara.FeedViewer.Tests
             Assert.Single(XElement.Load(store).Elements("feed"));
 
             Write(new XElement("feeds", Feed("http://127.0.0.1:1/win.xml", Item("fresh", false))));
-            TestHost.WaitFor(() => Inbox.Instance.Count == 1);
-            Assert.Equal("fresh", Inbox.Instance[0].Title);
+            TestHost.WaitFor(() => Titles().Length == 1);
+            Assert.Equal("fresh", Titles()[0]);
             Assert.True(Subscription.Instance.IsSubscribedFeed(new Uri("http://127.0.0.1:1/win.xml")));
             Assert.False(Subscription.Instance.IsSubscribedFeed(own));
         }
