@@ -195,6 +195,30 @@ namespace Wellara.FeedViewer.Tests
         }
 
         [Fact]
+        public void OptionsAreKeptInSettingsWhenPreferencesClose()
+        {
+            using (var main = Start(null))
+            {
+                Call(main, typeof(Main.Main), "ShowPreferences");
+                var preferences = Field<Form>(main, "preferences");
+                var options = Field<Control>(preferences, "options");
+                Field<CheckBox>(options, "checkTrayIcon").Checked = false;
+                Field<CheckBox>(options, "checkNewsNotify").Checked = true;
+                Assert.True(Field<CheckBox>(options, "checkTrayIcon").Checked);
+                Field<RadioButton>(options, "radioManualUpdate").Checked = true;
+                Field<RadioButton>(options, "radioButtonDrawMoveEffectUp").Checked = true;
+                Field<NumericUpDown>(options, "numericSearchInterval").Value = 5;
+                preferences.Close();
+            }
+            TestHost.Reset(false);
+            Assert.True(Settings.Instance.ShowNewsNotify);
+            Assert.True(Settings.Instance.ShowTrayIcon);
+            Assert.Equal(Settings.UpdateOptions.Notify, Settings.Instance.UpdateMode);
+            Assert.Equal(Reader.Direction.Up, Settings.Instance.DrawMoveEffectDirection);
+            Assert.Equal(5, Settings.Instance.SearchInterval);
+        }
+
+        [Fact]
         public void NoSavedPositionLeavesTheWindowWhereTheSystemPutsIt()
         {
             TestHost.Reset();
