@@ -104,10 +104,12 @@ namespace Wellara.FeedViewer
 				request.CachePolicy = new System.Net.Cache.HttpRequestCachePolicy( System.Net.Cache.HttpRequestCacheLevel.NoCacheNoStore );
 				request.UserAgent = Application.ProductName + " " + Application.ProductVersion;
 
-				WebResponse response = request.GetResponse();
-				if( IsFeedContentType( response.ContentType ))
+				using( WebResponse response = request.GetResponse() )
 				{
-					outList.AddRange( ReceiveFeed( feedUrl, response.GetResponseStream() ) );
+					if( IsFeedContentType( response.ContentType ))
+					{
+						outList.AddRange( ReceiveFeed( feedUrl, response.GetResponseStream() ) );
+					}
 				}
 
 			}
@@ -316,7 +318,8 @@ namespace Wellara.FeedViewer
 						}
 
 
-						foreach( XmlNode xmlNode in xmlFeed.DocumentElement.FirstChild.ChildNodes )
+						// RSS 1.0 (RDF) puts each item beside channel, under the root.
+						foreach( XmlNode xmlNode in xmlFeed.DocumentElement.Name == "rdf:RDF" ? xmlFeed.DocumentElement.SelectNodes( "*[name()='channel']/node() | *[name()='item']" ) : xmlFeed.DocumentElement.FirstChild.ChildNodes )
 						{
 							switch( xmlNode.Name )
 							{

@@ -596,16 +596,15 @@ namespace Wellara.FeedViewer
         }
 
         /// <summary>
-        /// Key and value are written without escaping, so callers must pass text with no
-        /// XML-special characters; colours, numbers, lower-case booleans and the encrypted strings
-        /// are passed as they are.
+        /// The key is written without escaping; the value is escaped, as user names, e-mails and
+        /// file paths may hold XML-special characters.
         /// </summary>
         private void WriteOption(StringWriter writer, string key, string value)
         {
             writer.Write("  <options>\r\n");
 
             writer.Write("    <key>" + key + "</key>\r\n");
-            writer.Write("    <value>" + value + "</value>\r\n");
+            writer.Write("    <value>" + Serialize(value) + "</value>\r\n");
 
             writer.Write("  </options>\r\n");
         }

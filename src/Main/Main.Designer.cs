@@ -322,6 +322,8 @@ namespace Wellara.FeedViewer.Main
 
         void update_NewVersionAvailable(string version)
         {
+            if (!Misc.ThrowWhenExecuteOnForeground(this, update_NewVersionAvailable, version))
+                return;
             tray.Tag = trayIconInformation.newVersionInfo;
             tray.ShowBalloonTip(1, Misc.Text(19) + " - " + version, Misc.Text(20), ToolTipIcon.Info);
         }
@@ -353,6 +355,8 @@ namespace Wellara.FeedViewer.Main
 
         internal void Error(string caption, string text)
         {
+            if (!Misc.ThrowWhenExecuteOnForeground(this, new System.Action<string, string>(Error), caption, text))
+                return;
             tray.Visible = true;
             tray.Tag = trayIconInformation.error;
             tray.ShowBalloonTip(1, caption, text, ToolTipIcon.Error);
@@ -362,6 +366,8 @@ namespace Wellara.FeedViewer.Main
 
         internal void Warning(string caption, string text)
         {
+            if (!Misc.ThrowWhenExecuteOnForeground(this, new System.Action<string, string>(Warning), caption, text))
+                return;
             tray.Visible = true;
             tray.Tag = trayIconInformation.error;
             tray.ShowBalloonTip(1, caption, text, ToolTipIcon.Warning);
@@ -371,6 +377,8 @@ namespace Wellara.FeedViewer.Main
 
         internal void Notify(string caption, string text)
         {
+            if (!Misc.ThrowWhenExecuteOnForeground(this, new System.Action<string, string>(Notify), caption, text))
+                return;
             tray.Visible = true;
             tray.Tag = trayIconInformation.info;
             tray.ShowBalloonTip(1, caption, text, ToolTipIcon.Info);
@@ -400,6 +408,8 @@ namespace Wellara.FeedViewer.Main
 
         private void TrayMeetNews()
         {
+            if (!Misc.ThrowWhenExecuteOnForeground(this, TrayMeetNews))
+                return;
             if (Settings.Instance.ShowNewsNotify && Inbox.Instance.Count > trayKnownCount)
             {
                 string text = string.Empty;

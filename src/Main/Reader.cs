@@ -145,6 +145,7 @@ namespace Wellara.FeedViewer.Main
                     else
                     {
                         this.WriteHeadlines();
+                        this.Refresh();
                     }
                 }
             }

@@ -123,33 +123,33 @@ internal sealed partial class Feeds : PreferencesControl {
 			HttpWebRequest webReq = (HttpWebRequest)WebRequest.Create( uri );
 			webReq.UserAgent = Application.ProductName + " " + Application.ProductVersion;
 
-			WebResponse webRes = webReq.GetResponse(  );
-
-			// A feed response is subscribed at once. With receive-new-only, its current items are
-			// marked read rather than added, so only later items appear.
-			if( Downloader.Instance.IsFeedContentType( webRes.ContentType ) ) {
-				Kernel.Instance.Preferences_AddFeed( uri, name );
-				try {
-					foreach( Headline item in Downloader.Instance.ReceiveFeed( webReq.RequestUri, webRes.GetResponseStream(  ) ) ) {
-						if( receiveNewOnly ) {
-							Read.Instance.MarkAsRead( item );
+			using( WebResponse webRes = webReq.GetResponse(  ) ) {
+				// A feed response is subscribed at once. With receive-new-only, its current items are
+				// marked read rather than added, so only later items appear.
+				if( Downloader.Instance.IsFeedContentType( webRes.ContentType ) ) {
+					Kernel.Instance.Preferences_AddFeed( uri, name );
+					try {
+						foreach( Headline item in Downloader.Instance.ReceiveFeed( webReq.RequestUri, webRes.GetResponseStream(  ) ) ) {
+							if( receiveNewOnly ) {
+								Read.Instance.MarkAsRead( item );
+							}
+							else {
+								Kernel.Instance.AddHeadline( item );
+							}
 						}
-						else {
-							Kernel.Instance.AddHeadline( item );
-						}
+					} catch( Exception ) {
 					}
-				} catch( Exception ) {
 				}
-			}
-			else {
-				List<FeedLink> extractFeedUrls;
-				try {
-					// Any other response is treated as a page and searched for feed links. It is
-					// decoded as UTF-8 only when the content type mentions utf-8, otherwise with
-					// the system's default code page.
-					extractFeedUrls = new List<FeedLink>( Downloader.Instance.ExtractFeedUrls( uri, webRes.ContentType.ToLower(  ).Contains( "utf-8" ) ? Encoding.UTF8 : Encoding.Default, webRes.GetResponseStream(  ) ) );
-					ShowSelectDialog( extractFeedUrls, receiveNewOnly );
-				} catch( Exception ) {
+				else {
+					List<FeedLink> extractFeedUrls;
+					try {
+						// Any other response is treated as a page and searched for feed links. It is
+						// decoded as UTF-8 only when the content type mentions utf-8, otherwise with
+						// the system's default code page.
+						extractFeedUrls = new List<FeedLink>( Downloader.Instance.ExtractFeedUrls( uri, webRes.ContentType.ToLower(  ).Contains( "utf-8" ) ? Encoding.UTF8 : Encoding.Default, webRes.GetResponseStream(  ) ) );
+						ShowSelectDialog( extractFeedUrls, receiveNewOnly );
+					} catch( Exception ) {
+					}
 				}
 			}
 		} catch( Exception ) {
@@ -430,7 +430,7 @@ internal sealed partial class Feeds : PreferencesControl {
 		if( InvokeRequired ) {
 			try {
 				Invoke( (EventHandler)RefreshFeedList, this, e ); // Invoke ensure that proc will be executed on UI thread
-			} catch( ObjectDisposedException ) {
+			} catch( InvalidOperationException ) {
 			}
 		}
 		else {

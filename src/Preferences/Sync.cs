@@ -273,7 +273,8 @@ namespace Wellara.FeedViewer.Preferences
         }
 
         /// <summary>
-        /// On success the account is kept in the settings and synced at once (off the UI thread).
+        /// On success the account is kept in the settings, synced and its feeds downloaded at once (off
+        /// the UI thread).
         /// </summary>
         private string SignIn(string user, string hash)
         {
@@ -282,6 +283,7 @@ namespace Wellara.FeedViewer.Preferences
             Settings.Instance.SpacesUserName = user;
             Settings.Instance.SpacesPasswordHash = hash;
             Kernel.Instance.SyncWithSpaces(null);
+            Kernel.Instance.InitializeFeeds();
             return Misc.Text(40);
         }
 

@@ -74,18 +74,22 @@ namespace Wellara.FeedViewer.Tests
         }
 
         [Fact]
-        public void StartWithFeedsShowsHeadlinesWithPriorAndLowCounts()
+        public void StartWithFeedsOnOneHostShowsAllHeadlinesWithPriorAndLowCounts()
         {
             var site = TestHost.Serve("low.xml", TestHost.Rss("Low", "http://low.example/", "a", "b", "c", "d", "e"),
-                "prior.xml", TestHost.Rss("Prior", "http://prior.example/", "p"));
-            Prepare(new Uri(site + "low.xml"), new Uri(site + "prior.xml"));
+                "prior.xml", TestHost.Rss("Prior", "http://prior.example/", "p"),
+                "rdf.xml", "<rdf:RDF xmlns:rdf=\"http://www.w3.org/1999/02/22-rdf-syntax-ns#\" xmlns=\"http://purl.org/rss/1.0/\" xmlns:dc=\"http://purl.org/dc/elements/1.1/\">" +
+                "<channel rdf:about=\"http://rdf.example/\"><title>Rdf</title><link>http://rdf.example/</link></channel>" +
+                "<item rdf:about=\"http://rdf.example/r\"><title>r</title><link>http://rdf.example/r</link><dc:date>2026-01-01</dc:date></item></rdf:RDF>");
+            Prepare(new Uri(site + "low.xml"), new Uri(site + "prior.xml"), new Uri(site + "rdf.xml"));
             Subscription.Instance[new Uri(site + "prior.xml")].Prior = true;
             using (var main = Open())
             {
                 var display = Field<Display>(main, "display");
                 TestHost.WaitFor(() => Kernel.Instance.DownloadStatus == DownloadStatus.Finished && display.Reader.Visible);
-                Assert.Equal("1 / 5", Field<WinLabel>(display, "labelCount").Text);
+                Assert.Equal("1 / 6", Field<WinLabel>(display, "labelCount").Text);
                 Assert.Equal("p", Inbox.Instance[0].Title);
+                Assert.Contains(Inbox.Instance, h => h.Title == "r" && h.FeedName == "Rdf");
             }
         }
 
@@ -171,6 +175,7 @@ namespace Wellara.FeedViewer.Tests
             s.GooglePassword = "pa$$ wörd";
             s.TwitterAccessToken = "token";
             s.TwitterTokenSecret = "secret";
+            s.SpacesUserName = "r&d <team>";
             s.Save();
             Assert.DoesNotContain("pa$$", File.ReadAllText(Settings.SettingsFile));
 
@@ -191,6 +196,7 @@ namespace Wellara.FeedViewer.Tests
             Assert.Equal(9, s.Margin);
             Assert.Equal("pa$$ wörd", s.GooglePassword);
             Assert.Equal("secret", s.TwitterTokenSecret);
+            Assert.Equal("r&d <team>", s.SpacesUserName);
             Assert.Null(s.WindowPosition);
         }
 

@@ -176,6 +176,24 @@ namespace Wellara.FeedViewer.Tests
         }
 
         [Fact]
+        public void AClosedPreferencesWindowIgnoresLaterChangesAndDownloads()
+        {
+            var site = TestHost.Serve("late.xml", TestHost.Rss("Late", "http://late/", "l1"));
+            Open();
+            Get<Button>(prefs, "buttonOK").PerformClick();
+            Exception error = null;
+            var worker = new Thread(() =>
+            {
+                try { Kernel.Instance.Preferences_AddFeed(new Uri(site + "late.xml"), "Late"); Kernel.Instance.InitializeFeeds(); }
+                catch (Exception e) { error = e; }
+            });
+            worker.Start();
+            TestHost.WaitFor(() => !worker.IsAlive);
+            Assert.Null(error);
+            Assert.Equal(new[] { "l1" }, Titles());
+        }
+
+        [Fact]
         public void SkinChangeReskinsAtOnce()
         {
             Open();

@@ -72,7 +72,7 @@ namespace Wellara.FeedViewer.Tests
                 Assert.Equal(Misc.Text(40), Click(panel, "buttonSignIn"));
                 Assert.Equal(new[] { a, b }, Subscription.Instance.Subscriptions.Select(f => f.URL));
                 Assert.Equal(2, MainTests.Field<ListBox>(MainTests.Field<Control>(prefs, "feed"), "listfeeds").Items.Count);
-                Assert.Equal(new[] { "2", "3" }, Inbox.Instance.Select(h => h.Title).OrderBy(t => t));
+                Assert.Equal(new[] { "2", "3", "4" }, Inbox.Instance.Select(h => h.Title).OrderBy(t => t));
 
                 Kernel.Instance.DeleteHeadline(Inbox.Instance.First(h => h.Title == "2"));
                 TestHost.WaitFor(() => service.GetReadHeadlines(user, Hash("secret"), 0, true, 0, true, new int[0], new int[0]).Contains("http://a.example/2"));

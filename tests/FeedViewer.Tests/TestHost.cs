@@ -110,6 +110,7 @@ namespace Wellara.FeedViewer.Tests
                     var body = Encoding.UTF8.GetBytes(index >= 0 && index % 2 == 0 ? nameContentPairs[index + 1] : "");
                     context.Response.StatusCode = index >= 0 && index % 2 == 0 ? 200 : 404;
                     context.Response.ContentType = name.EndsWith(".html") ? "text/html" : "text/xml";
+                    context.Response.ContentLength64 = body.Length;
                     context.Response.OutputStream.Write(body, 0, body.Length);
                     context.Response.Close();
                 }

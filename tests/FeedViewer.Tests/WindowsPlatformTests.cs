@@ -12,8 +12,9 @@ namespace Wellara.FeedViewer.Tests
     /// </summary>
     public class WindowsPlatformTests : IDisposable
     {
-        readonly string shared = Environment.GetEnvironmentVariable("FEEDS_STORE");
+        // store first: it starts TestHost, which sets FEEDS_STORE.
         readonly string store = Path.Combine(TestHost.Scratch, "store-" + Guid.NewGuid().ToString("N") + ".xml");
+        readonly string shared = Environment.GetEnvironmentVariable("FEEDS_STORE");
 
         public WindowsPlatformTests()
         {
@@ -82,14 +83,15 @@ namespace Wellara.FeedViewer.Tests
         [Fact]
         public void FeedsAddedOrDeletedAndItemsNewInTheStoreAreFollowedWhileListening()
         {
-            var site = TestHost.Serve("own.xml", TestHost.Rss("Own", "http://own.example/"));
+            var site = TestHost.Serve("own.xml", TestHost.Rss("Own", "http://win.example/", "mine"));
             var own = new Uri(site + "own.xml");
             Start(own, new XElement("feeds"));
             Assert.Single(XElement.Load(store).Elements("feed"));
+            Assert.Equal(new[] { "mine" }, Titles());
 
+            // own deleted, another added
             Write(new XElement("feeds", Feed("http://127.0.0.1:1/win.xml", Item("fresh", false))));
-            TestHost.WaitFor(() => Titles().Length == 1);
-            Assert.Equal("fresh", Titles()[0]);
+            TestHost.WaitFor(() => Titles().SequenceEqual(new[] { "fresh" }));
             Assert.True(Subscription.Instance.IsSubscribedFeed(new Uri("http://127.0.0.1:1/win.xml")));
             Assert.False(Subscription.Instance.IsSubscribedFeed(own));
         }
