@@ -454,10 +454,10 @@ namespace Wellara.FeedViewer.Main
             if (Misc.ThrowWhenExecuteOnForeground(this, SetFocus))
             {
                 TopMost     = false;
+                base.SetFocus();
                 this.Visible = true;
                 this.Activate();
                 this.Select();
-                base.SetFocus();
             }
         }
 
