@@ -324,8 +324,8 @@ namespace Wellara.FeedViewer.Main
         {
             if (!Misc.ThrowWhenExecuteOnForeground(this, update_NewVersionAvailable, version))
                 return;
-            tray.Tag = trayIconInformation.newVersionInfo;
             tray.ShowBalloonTip(1, Misc.Text(19) + " - " + version, Misc.Text(20), ToolTipIcon.Info);
+            tray.Tag = trayIconInformation.newVersionInfo;
         }
 
         private enum trayIconInformation { newsCount, newVersionInfo, error, info, synchronizationSuccess };
@@ -428,8 +428,8 @@ namespace Wellara.FeedViewer.Main
                 text = text.Substring(0, text.Length - 1);
 
                 trayKnownCount = Inbox.Instance.CountCurrent;
-                tray.Tag = trayIconInformation.newsCount;
                 tray.ShowBalloonTip(1, "(" + Inbox.Instance.CountCurrent + ")", text, ToolTipIcon.Info);
+                tray.Tag = trayIconInformation.newsCount;
             }
         }
 
