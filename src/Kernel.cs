@@ -178,8 +178,7 @@ namespace Wellara.FeedViewer
 
         private void WindowsPlatform_FeedDeleted(object sender, FeedEventArgs e)
         {
-            Subscription.Instance.RemoveFeed(e.Url);
-            Inbox.Instance.DeleteAll(e.Url);
+            RemoveFeed(e.Url);
             Sync.Client.Instance.FeedSyncUpload(null);
         }
 
