@@ -104,6 +104,7 @@ namespace Wellara.FeedViewer.Tests
             Assert.Equal(new[] { "c feed", "d feed" }, links.Select(l => l.HeaderText));
             Click(links[1]);
             TestHost.WaitFor(() => subscribed("d.xml"));
+            TestHost.WaitFor(() => Inbox.Instance.Count == 4); // a1, a2, b1, d1: the Add workers are done
             Assert.False(subscribed("c.xml"));
             Assert.True(links[1].FindForm() == null || links[1].FindForm().IsDisposed);
         }

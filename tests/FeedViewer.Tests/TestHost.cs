@@ -49,6 +49,11 @@ namespace Wellara.FeedViewer.Tests
         /// </summary>
         internal static void Reset(bool deleteSettings = true)
         {
+            // The Windows feed list of an earlier test keeps watching the store: it stops passing
+            // its events on to the singletons of the next.
+            var windows = (WindowsPlatform)typeof(WindowsPlatform).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            if (windows != null)
+                windows.Listening(false);
             if (deleteSettings && File.Exists(Settings.SettingsFile))
                 File.Delete(Settings.SettingsFile);
             File.Delete(Environment.GetEnvironmentVariable("FEEDS_STORE"));
