@@ -207,16 +207,16 @@ namespace Wellara.FeedViewer
 											title = Misc.EntiteToText( xmlSubNode.FirstChild.Value );
 											break;
 										case "link":
-											// Only rel="alternate" links of HTML or XHTML type
-											// become the page address; with several matches the
-											// last one wins.
-											if( xmlSubNode.Attributes["rel"] != null && xmlSubNode.Attributes["type"] != null && xmlSubNode.Attributes["rel"].Value == "alternate"
-												&& (xmlSubNode.Attributes["type"].Value == "application/xhtml+xml" || xmlSubNode.Attributes["type"].Value == "text/html" ) )
+											// Only rel="alternate" links (the default when rel is
+											// missing) of HTML or XHTML type, or of no type, become
+											// the page address; with several matches the last one wins.
+											if( (xmlSubNode.Attributes["rel"] == null || xmlSubNode.Attributes["rel"].Value == "alternate")
+												&& (xmlSubNode.Attributes["type"] == null || xmlSubNode.Attributes["type"].Value == "application/xhtml+xml" || xmlSubNode.Attributes["type"].Value == "text/html" ) )
 											{
-												// A root-relative href is resolved against the feed
+												// A relative href is resolved against the feed
 												// address, e.g. "/post/1" on a feed at host h
 												// becomes h/post/1. A missing href throws here.
-												if( xmlSubNode.Attributes["href"].Value.StartsWith( "/" ) )
+												if( xmlSubNode.Attributes["href"].Value.StartsWith( "/" ) || !Uri.IsWellFormedUriString( xmlSubNode.Attributes["href"].Value, UriKind.Absolute ) )
 												{
 													uri = new Uri(feedUrl, xmlSubNode.Attributes["href"].Value);
 												}
@@ -341,6 +341,7 @@ namespace Wellara.FeedViewer
 									Uri uri = null; //url stránky
 									string dateString = string.Empty;
 									List<string> categoryPageList = new List<string>();
+									guid = null; // an item without guid has none
 
 									foreach( XmlNode xmlSubNode in xmlNode.ChildNodes )
 									{
@@ -359,7 +360,7 @@ namespace Wellara.FeedViewer
 												if( !xmlSubNode.HasChildNodes )
 													break;
 												string sUri = xmlSubNode.FirstChild.Value;
-												if( sUri.StartsWith( "http://" ) || sUri.StartsWith( "ftp://" ) )
+												if( sUri.StartsWith( "http://" ) || sUri.StartsWith( "https://" ) || sUri.StartsWith( "ftp://" ) )
 												{
 													uri = new Uri( sUri );
 												}

@@ -86,7 +86,7 @@ namespace Wellara.FeedViewer
 					for (; first+i < data.Length; i++) {
 						if (IsReallyChar(data, first+i, opening, '\\')) {
 							value = data.Substring(first, i + 1);
-							expression = value.Substring(1, value.Length - 2).Trim();
+							expression = value.Substring(1, value.Length - 2);
 							break;
 						}
 					}
