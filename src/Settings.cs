@@ -154,10 +154,9 @@ namespace Wellara.FeedViewer
 
             this.SearchInterval = 20;
 
-            // Any exception while reading, including a Boolean.Parse failure on a bad option value
-            // or a malformed file, is swallowed; the options read up to that point are kept, and
-            // feeds, categories and the window position gathered so far are never applied because
-            // those steps come after the loop.
+            // Any exception while reading, such as a malformed file, is swallowed; the options read
+            // up to that point are kept, and feeds, categories and the window position gathered so
+            // far are never applied because those steps come after the loop.
             try
             {
                 if (File.Exists(SettingsFile))
@@ -292,8 +291,9 @@ namespace Wellara.FeedViewer
                                 if (value != null && key != null)
                                 {
                                     // Lower-case "true"/"false" as written by Save are mapped to
-                                    // the framework strings before Boolean.Parse; any other
-                                    // non-boolean text makes Parse throw and ends the load.
+                                    // the framework strings before bool.TryParse; any other
+                                    // non-boolean text leaves that option at its default.
+                                    bool flag;
                                     if (value == "true")
                                         value = bool.TrueString;
                                     if (value == "false")
@@ -301,23 +301,28 @@ namespace Wellara.FeedViewer
 
                                     if (key == showTrayIcon)
                                     {
-                                        this.ShowTrayIcon = Boolean.Parse(value);
+                                        if (bool.TryParse(value, out flag))
+                                            this.ShowTrayIcon = flag;
                                     }
                                     else if (key == showNewsNotify)
                                     {
-                                        this.ShowNewsNotify = Boolean.Parse(value);
+                                        if (bool.TryParse(value, out flag))
+                                            this.ShowNewsNotify = flag;
                                     }
                                     else if (key == hideOnStart)
                                     {
-                                        this.HideOnStart = Boolean.Parse(value);
+                                        if (bool.TryParse(value, out flag))
+                                            this.HideOnStart = flag;
                                     }
                                     else if (key == showDownloadError)
                                     {
-                                        this.ShowDownloadError = Boolean.Parse(value);
+                                        if (bool.TryParse(value, out flag))
+                                            this.ShowDownloadError = flag;
                                     }
                                     else if (key == drawMoveEffect)
                                     {
-                                        this.DrawMoveEffect = Boolean.Parse(value);
+                                        if (bool.TryParse(value, out flag))
+                                            this.DrawMoveEffect = flag;
                                     }
                                     else if (key == drawMoveEffectDirection)
                                     {
@@ -330,15 +335,18 @@ namespace Wellara.FeedViewer
                                     }
                                     else if (key == collaborateWithWindowsRSS)
                                     {
-                                        this.CollaborateWithWindowsRSS = Boolean.Parse(value);
+                                        if (bool.TryParse(value, out flag))
+                                            this.CollaborateWithWindowsRSS = flag;
                                     }
                                     else if (key == showApplicationEvents)
                                     {
-                                        this.ShowApplicationEvents = Boolean.Parse(value);
+                                        if (bool.TryParse(value, out flag))
+                                            this.ShowApplicationEvents = flag;
                                     }
                                     else if (key == inactiveTransparency)
                                     {
-                                        this.InactiveTransparency = Boolean.Parse(value);
+                                        if (bool.TryParse(value, out flag))
+                                            this.InactiveTransparency = flag;
                                     }
                                     else if (key == updateMode)
                                     {
@@ -486,6 +494,7 @@ namespace Wellara.FeedViewer
                                 string feedName = null;
                                 Uri url = null;
                                 string title = null;
+                                string description = null;
                                 DateTime? date = null;
 
                                 foreach (XmlNode childnode in node.ChildNodes)
@@ -506,6 +515,10 @@ namespace Wellara.FeedViewer
                                     {
                                         title = childnode.FirstChild.Value;
                                     }
+                                    else if (childnode.Name == "description" && childnode.HasChildNodes)
+                                    {
+                                        description = childnode.FirstChild.Value;
+                                    }
                                     else if (childnode.Name == "pubDate" && childnode.HasChildNodes)
                                     {
                                         DateTime outdate;
@@ -517,7 +530,7 @@ namespace Wellara.FeedViewer
 
                                 // Inbox entries are kept even when URL, title or date failed to
                                 // parse, so members of tempinbox may hold nulls.
-                                Headline head = new Headline(url, title, null, date, feedUrl, feedName, null, null, null, null, null, null);
+                                Headline head = new Headline(url, title, null, date, feedUrl, feedName, null, description, null, null, null, null);
                                 tempinbox.Add(head);
                             }
                         }
@@ -942,6 +955,7 @@ namespace Wellara.FeedViewer
                     }
                     else
                     {
+                        b.Dispose();
                         this.backgroundFile = null;
                     }
                 }
@@ -977,6 +991,7 @@ namespace Wellara.FeedViewer
                     }
                     else
                     {
+                        b.Dispose();
                         this.symbolFile = null;
                     }
                 }

@@ -164,7 +164,7 @@ namespace Wellara.FeedViewer.Tests
             Subscription.Instance[feed].Prior = true;
             Subscription.Instance.AddFeedCategory(feed, "Tech", false);
             Read.Instance.MarkAsRead(new Headline(new Uri("http://example.org/read"), "Read one", feedUrl: feed, readDate: DateTime.Now));
-            Inbox.Instance.Add(new Headline(new Uri("http://example.org/new"), "New one", pubDate: DateTime.Now, feedUrl: feed, feedName: "Feed <One> & Co"));
+            Inbox.Instance.Add(new Headline(new Uri("http://example.org/new"), "New one", pubDate: DateTime.Now, feedUrl: feed, feedName: "Feed <One> & Co", description: "About it"));
             var s = Settings.Instance;
             s.SearchInterval = 7;
             s.ShowTrayIcon = false;
@@ -178,6 +178,8 @@ namespace Wellara.FeedViewer.Tests
             s.SpacesUserName = "r&d <team>";
             s.Save();
             Assert.DoesNotContain("pa$$", File.ReadAllText(Settings.SettingsFile));
+            // An option value that is not a boolean leaves that option alone, not the rest.
+            File.WriteAllText(Settings.SettingsFile, File.ReadAllText(Settings.SettingsFile).Replace("<settings>", "<settings><options><key>hideOnStart</key><value>no</value></options>"));
 
             TestHost.Reset(false);
             s = Settings.Instance;
@@ -189,6 +191,7 @@ namespace Wellara.FeedViewer.Tests
             var inbox = Assert.Single(s.Inbox);
             Assert.Equal(new Uri("http://example.org/new"), inbox.URL);
             Assert.Equal("New one", inbox.Title);
+            Assert.Equal("About it", inbox.Description);
             Assert.Equal(7, s.SearchInterval);
             Assert.False(s.ShowTrayIcon);
             Assert.Equal(Color.FromArgb(1, 2, 3).ToArgb(), s.TextColour.ToArgb());
@@ -269,6 +272,19 @@ namespace Wellara.FeedViewer.Tests
                 Call(main, typeof(Main.Main), "Main_KeyUp", main, new KeyEventArgs(Keys.Escape));
                 TestHost.WaitFor(() => main.IsDisposed);
             }
+        }
+
+        [Fact]
+        public void HttpsRssLinksAndAtomLinksWithoutRelOrTypeGiveHeadlines()
+        {
+            var site = TestHost.Serve("secure.xml", TestHost.Rss("Secure", "https://secure.example/", "s"),
+                "atom.xml", "<feed xmlns=\"http://www.w3.org/2005/Atom\"><title>Atom</title><entry><title>a</title><link href=\"http://atom.example/a\"/></entry></feed>");
+            TestHost.Reset();
+            Subscription.Instance.AddFeed(new Uri(site + "secure.xml"), "Secure");
+            Subscription.Instance.AddFeed(new Uri(site + "atom.xml"), "Atom");
+            Kernel.Instance.InitializeFeeds();
+            Assert.Contains(Inbox.Instance, h => h.URL == new Uri("https://secure.example/s"));
+            Assert.Contains(Inbox.Instance, h => h.URL == new Uri("http://atom.example/a"));
         }
     }
 }
