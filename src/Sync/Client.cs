@@ -93,9 +93,12 @@ namespace Wellara.FeedViewer.Sync
         {
             // Unlike the read-list download, this never overwrites an ID that is already cached,
             // so the first ID stored for a URL wins.
-            if (!identificators.ContainsKey(url))
+            lock (identificators)
             {
-                identificators.Add(url, id);
+                if (!identificators.ContainsKey(url))
+                {
+                    identificators.Add(url, id);
+                }
             }
         }
 
@@ -283,9 +286,9 @@ namespace Wellara.FeedViewer.Sync
             // second apart lead to a single upload about 5 seconds after the third call.
             if (Misc.ThrowWhenExecuteOnBackground(Thread.CurrentThread, new WaitCallback(FeedSyncUpload)))
             {
-                feedSynchronizationRequests++;
+                Interlocked.Increment(ref feedSynchronizationRequests);
                 System.Threading.Thread.Sleep(1000 * waitBeforeUploadUrlInterval);
-                if ((--feedSynchronizationRequests) <= 0)
+                if (Interlocked.Decrement(ref feedSynchronizationRequests) <= 0)
                 {
                     FeedSyncUpload();
                 }
@@ -411,7 +414,8 @@ namespace Wellara.FeedViewer.Sync
                         // Each new URL resets the countdown to 5 seconds. A steady stream of reads
                         // therefore postpones the upload until 5 seconds after the last one.
                         waitBeforeUploadUrl = waitBeforeUploadUrlInterval;
-                        urlUploadBuffer.Add(url.ToString());
+                        lock (urlUploadBuffer)
+                            urlUploadBuffer.Add(url.ToString());
                         MarkAsRead(uploaderWaiting);
                     }
                 }
@@ -464,6 +468,8 @@ namespace Wellara.FeedViewer.Sync
             // This is a foreground thread, so a pending upload keeps the process alive until it
             // finishes.
             thread.IsBackground = false;
+            // Set before the thread runs, so a second URL marked at once does not start another.
+            uploaderWaiting = true;
             thread.Start();
         }
 
@@ -911,13 +917,16 @@ namespace Wellara.FeedViewer.Sync
         {
             // This returns null for any URL that has no server ID in the cache yet, for example
             // one that is still queued for upload.
-            if (identificators.ContainsKey(url))
+            lock (identificators)
             {
-                return identificators[url];
-            }
-            else
-            {
-                return null;
+                if (identificators.ContainsKey(url))
+                {
+                    return identificators[url];
+                }
+                else
+                {
+                    return null;
+                }
             }
         }
 
