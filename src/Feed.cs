@@ -128,7 +128,7 @@ namespace Wellara.FeedViewer {
             return name;
         }
         public override int GetHashCode() {
-            return name.GetHashCode();
+            return StringComparer.InvariantCultureIgnoreCase.GetHashCode(name);
         }
         public override bool Equals(object obj) {
             return obj is Category && Equals((Category)obj);
@@ -140,7 +140,7 @@ namespace Wellara.FeedViewer {
             return x.Name.Equals(y.Name, StringComparison.InvariantCultureIgnoreCase);
         }
         public int GetHashCode(Category obj) {
-            return obj.Name.GetHashCode();
+            return StringComparer.InvariantCultureIgnoreCase.GetHashCode(obj.Name);
         }
         public int CompareTo(Category other) {
             return name.CompareTo(other.name);

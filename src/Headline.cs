@@ -140,9 +140,13 @@ namespace Wellara.FeedViewer
 			}
 		}
 
+		/// <summary>
+		/// Equal headlines may share only an ID, a link or a feed with a title, so no field can be
+		/// hashed: all give the same code.
+		/// </summary>
 		public override int GetHashCode()
 		{
-			return url.GetHashCode();
+			return 0;
 		}
 
 		public override bool Equals(object obj)
@@ -174,7 +178,7 @@ namespace Wellara.FeedViewer
 
 		public int GetHashCode(Headline obj)
 		{
-			return obj.URL.GetHashCode();
+			return obj.GetHashCode();
 		}
 
 		#endregion

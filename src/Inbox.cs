@@ -74,7 +74,7 @@ namespace Wellara.FeedViewer
 
                 // Down gives rows in rotation order. Up reverses them: with loop 2, result[3] is
                 // item 2 and result[0] is item 5. Fewer than four items always use Down order.
-                if (direction == Wellara.FeedViewer.Main.Reader.Direction.Down || this.Count < 4)
+                if (direction == Wellara.FeedViewer.Main.Reader.Direction.Down || this.CountCurrent < 4)
                 {
                     for (int i = 0; i < Math.Min(4, this.CountCurrent); i++)
                     {
@@ -217,10 +217,11 @@ namespace Wellara.FeedViewer
             {
                 // The index advances only when nothing was removed, because RemoveAt shifts the
                 // next item into i.
-                for (int i = 0; i < this.inbox.Count; )
+                foreach (var items in new[] { this.inbox, this.lowInbox })
+                for (int i = 0; i < items.Count; )
                 {
-                    Uri feedURL = this.inbox[i].FeedURL;
-                    string feedName = this.inbox[i].FeedName;
+                    Uri feedURL = items[i].FeedURL;
+                    string feedName = items[i].FeedName;
 
                     erase = true;
                     for (int j = 0; j < list.Length; j++)
@@ -235,7 +236,7 @@ namespace Wellara.FeedViewer
 
                     if (erase)
                     {
-                        this.Delete(this.inbox, i);        
+                        this.Delete(items, i);        
                     }
                     else
                     {
@@ -326,19 +327,12 @@ namespace Wellara.FeedViewer
         {
             lock (syncRoot)
             {
-                for (int i = 0; i < this.inbox.Count; i++)
+                foreach (var list in new[] { this.inbox, this.lowInbox })
+                for (int i = 0; i < list.Count; i++)
                 {
-                    if (this.inbox[i].URL == Url)
+                    if (list[i].URL == Url)
                     {
-                        this.inbox.RemoveAt(i);
-
-                        lock (this.loopSync)
-                        {
-                            if (this.loop >= i)
-                            {
-                                this.loop--;
-                            }
-                        }
+                        this.Delete(list, i);
                         break;
                     }
                 }
@@ -477,13 +471,19 @@ namespace Wellara.FeedViewer
 
         public void Clear()
         {
-            this.inbox.Clear();
-            this.lowInbox.Clear();
+            lock (syncRoot)
+            {
+                this.inbox.Clear();
+                this.lowInbox.Clear();
+            }
         }
 
         public bool Contains(Headline item)
         {
-            return this.inbox.Contains(item) || this.lowInbox.Contains(item);
+            lock (syncRoot)
+            {
+                return this.inbox.Contains(item) || this.lowInbox.Contains(item);
+            }
         }
 
         public void CopyTo(Headline[] array, int arrayIndex)
@@ -493,6 +493,11 @@ namespace Wellara.FeedViewer
                 for (int i = 0; i < this.inbox.Count; i++)
                 {
                     array[arrayIndex + i] = this.inbox[i];
+                }
+
+                for (int i = 0; i < this.lowInbox.Count; i++)
+                {
+                    array[arrayIndex + this.inbox.Count + i] = this.lowInbox[i];
                 }
             }
         }
@@ -505,8 +510,9 @@ namespace Wellara.FeedViewer
 
         public bool Remove(Headline item)
         {
+            bool found = Contains(item);
             Delete(item);
-            return true;
+            return found;
         }
 
         #endregion

@@ -256,28 +256,32 @@ namespace Wellara.FeedViewer
             if (!Misc.ThrowWhenExecuteOnBackground(Thread.CurrentThread, StartUpSequence))
                 return;
 
-            //if we have network connection
-            if (CheckNetworkAvailable())
+            //one sequence at a time: a timer tick or network change waits for the running one
+            lock (syncRoot)
             {
-                this.SyncWithSpaces(null);
-                this.SyncWithGoogleReader();
-                this.SyncWithWindowsRSS();
-
-                if (Subscription.Instance.SubscribedFeedCount > 0)
+                //if we have network connection
+                if (CheckNetworkAvailable())
                 {
-                    InitializeFeeds();
-                }
-                else if (afterStartUpEvent != null)
-                {
-                    afterStartUpEvent();
-                }
+                    this.SyncWithSpaces(null);
+                    this.SyncWithGoogleReader();
+                    this.SyncWithWindowsRSS();
 
-                //check for updates
-                Update.Instance.CheckForUpdate();
-            }
-            else if (afterStartUpEventWhenOffline != null)
-            {
-                afterStartUpEventWhenOffline();
+                    if (Subscription.Instance.SubscribedFeedCount > 0)
+                    {
+                        InitializeFeeds();
+                    }
+                    else if (afterStartUpEvent != null)
+                    {
+                        afterStartUpEvent();
+                    }
+
+                    //check for updates
+                    Update.Instance.CheckForUpdate();
+                }
+                else if (afterStartUpEventWhenOffline != null)
+                {
+                    afterStartUpEventWhenOffline();
+                }
             }
         }
 
@@ -303,18 +307,19 @@ namespace Wellara.FeedViewer
 
         private bool Ping(string who, int timeout)
         {
-            var pingSender = new Ping();
+            using (var pingSender = new Ping())
+            {
+                // Time to live of 32 hops, don't fragment.
+                var options = new PingOptions(32, true);
 
-            // Time to live of 32 hops, don't fragment.
-            var options = new PingOptions(32, true);
+                // Create a data buffer of 32 ASCII bytes.
+                var message = "aaaaaaaaaaaaaaaaaaaaaaaaaaaaaaaa";
+                var buffer = ASCIIEncoding.ASCII.GetBytes(message);
 
-            // Create a data buffer of 32 ASCII bytes.
-            var message = "aaaaaaaaaaaaaaaaaaaaaaaaaaaaaaaa";
-            var buffer = ASCIIEncoding.ASCII.GetBytes(message);
+                var reply = pingSender.Send(who, timeout, buffer, options);
 
-            var reply = pingSender.Send(who, timeout, buffer, options);
-
-            return reply.Status == IPStatus.Success ? true : false;
+                return reply.Status == IPStatus.Success ? true : false;
+            }
         }
 
         internal void InitializeFeeds()

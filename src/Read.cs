@@ -76,19 +76,19 @@ namespace Wellara.FeedViewer
 
 			if (headline.FeedURL != null && headline.ID != null)
 			{
-				lock (treeFeed)
+				lock (treeId)
 				{
-					if (!treeFeed.ContainsKey(headline.FeedURL))
+					if (!treeId.ContainsKey(headline.FeedURL))
 					{
-						treeFeed.Add(headline.FeedURL, new SortedDictionary<string, Headline>());
+						treeId.Add(headline.FeedURL, new SortedDictionary<string, Headline>());
 					}
 				}
 
-				lock (treeFeed)
+				lock (treeId)
 				{
-					if (!treeFeed[headline.FeedURL].ContainsKey(headline.ID))
+					if (!treeId[headline.FeedURL].ContainsKey(headline.ID))
 					{
-						treeFeed[headline.FeedURL].Add(headline.ID, headline);
+						treeId[headline.FeedURL].Add(headline.ID, headline);
 					}
 				}
 			}
@@ -193,9 +193,12 @@ namespace Wellara.FeedViewer
 	/// </summary>
 	internal bool IsRead(Headline headline)
 	{
-		if (treeLink.ContainsKey(headline.URL))
+		lock (treeLink)
 		{
-			return true;
+			if (treeLink.ContainsKey(headline.URL))
+			{
+				return true;
+			}
 		}
 
 		if (headline.Obsolete)
@@ -225,19 +228,28 @@ namespace Wellara.FeedViewer
 	internal bool IsRead(string link)
 	{
 		Uri feedUri = new Uri(link);
-		return treeLink.ContainsKey(feedUri);
+		lock (treeLink)
+		{
+			return treeLink.ContainsKey(feedUri);
+		}
 	}
 
 	internal bool IsRead(Uri link)
 	{
-		return treeLink.ContainsKey(link);
+		lock (treeLink)
+		{
+			return treeLink.ContainsKey(link);
+		}
 	}
 
 	internal bool IsRead(Uri link, DateTime pubDate)
 	{
-		if (treeLink.ContainsKey(link))
+		lock (treeLink)
 		{
-			return true;
+			if (treeLink.ContainsKey(link))
+			{
+				return true;
+			}
 		}
 
 		if (Misc.OlderThanYear(pubDate) == true)

@@ -44,10 +44,13 @@ namespace Wellara.FeedViewer
 
         internal void Load(IEnumerable<Feed> collection)
         {
-            foreach (Feed feed in collection)
+            lock (subscription)
             {
-                // Add throws on a URL that is repeated in the collection or already held.
-                this.subscription.Add(feed.URL, feed);
+                foreach (Feed feed in collection)
+                {
+                    // Add throws on a URL that is repeated in the collection or already held.
+                    this.subscription.Add(feed.URL, feed);
+                }
             }
         }
 
@@ -70,7 +73,11 @@ namespace Wellara.FeedViewer
             get
             {
                 // Returns a sorted copy, ordered by Feed's own comparison.
-                List<Feed> result = new List<Feed>(subscription.Values);
+                List<Feed> result;
+                lock (subscription)
+                {
+                    result = new List<Feed>(subscription.Values);
+                }
                 result.Sort();
                 return result;
             }
@@ -133,7 +140,10 @@ namespace Wellara.FeedViewer
         public void AddFeed(Feed feed)
         {
             // Add throws if the URL is already subscribed, and Changed is then not raised.
-            subscription.Add(feed.URL, feed);
+            lock (subscription)
+            {
+                subscription.Add(feed.URL, feed);
+            }
             if (Changed != null)
                 Changed(this, new EventArgs());
         }
@@ -144,7 +154,10 @@ namespace Wellara.FeedViewer
         {
             Feed feed = Feed.Create(feedUrl, null, null, null);
 
-            subscription.Add(feedUrl, feed);
+            lock (subscription)
+            {
+                subscription.Add(feedUrl, feed);
+            }
             if (Changed != null)
                 Changed(this, new EventArgs());
         }
@@ -201,7 +214,10 @@ namespace Wellara.FeedViewer
         /// </summary>
         public Boolean IsSubscribedFeed(Uri feedUrl)
         {
-            return subscription.ContainsKey(feedUrl);
+            lock (subscription)
+            {
+                return subscription.ContainsKey(feedUrl);
+            }
         }
 
         public Boolean IsSubscribedCategory(Headline headline)
@@ -289,7 +305,10 @@ namespace Wellara.FeedViewer
             // A headline without a feed URL counts as subscribed, but it is never priority.
             if (headline.FeedURL == null)
                 return true;
-            return subscription.ContainsKey(headline.FeedURL);
+            lock (subscription)
+            {
+                return subscription.ContainsKey(headline.FeedURL);
+            }
         }
 
         internal Boolean IsPrior(Headline headline)

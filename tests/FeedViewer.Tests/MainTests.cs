@@ -151,6 +151,11 @@ namespace Wellara.FeedViewer.Tests
                 Inbox.Instance.Add(new Headline(new Uri(feed + "/" + Guid.NewGuid()), "t", feedUrl: feed));
             Kernel.Instance.Preferences_RemoveFeed(low);
             Assert.Equal(0, Inbox.Instance.CountLow);
+            // a low feed no longer active
+            Inbox.Instance.Add(new Headline(new Uri(low + "/x"), "x", feedUrl: low));
+            Inbox.Instance.EraseUnactivedFeedsItems(new[] { prior });
+            Assert.Equal(0, Inbox.Instance.CountLow);
+            Assert.Equal(1, Inbox.Instance.CountPrior);
             Kernel.Instance.Preferences_RemoveFeed(prior);
             Assert.Equal(0, Inbox.Instance.Count);
         }
@@ -269,6 +274,24 @@ namespace Wellara.FeedViewer.Tests
                 Call(main, typeof(Main.Main), "Main_KeyUp", main, new KeyEventArgs(Keys.Escape));
                 TestHost.WaitFor(() => main.IsDisposed);
             }
+        }
+
+        [Fact]
+        public void LowHeadlinesLeaveByAddressReadIdsCountAndEqualItemsShareASet()
+        {
+            TestHost.Reset();
+            var feed = new Uri("http://127.0.0.1:1/store");
+            Subscription.Instance.AddFeed(feed, "Store");
+            var low = new Uri("http://store.example/low");
+            Inbox.Instance.Add(new Headline(low, "low", feedUrl: feed));
+            Inbox.Instance.Delete(low);
+            Assert.Equal(0, Inbox.Instance.Count);
+            // a read item loaded with its ID, as from the Windows feed list
+            Read.Instance.Load(new Headline(new Uri("http://store.example/a"), "a", feedUrl: feed, id: "g1", readDate: DateTime.Now));
+            Assert.True(Read.Instance.IsRead(new Headline(new Uri("http://store.example/b"), "b", feedUrl: feed, id: "g1")));
+            var headlines = new System.Collections.Generic.HashSet<Headline> { new Headline(null, "c", id: "g2") };
+            Assert.Contains(new Headline(new Uri("http://store.example/d"), "d", id: "g2"), headlines);
+            Assert.Single(new System.Collections.Generic.HashSet<Category> { new Category("Tech", true), new Category("tech", true) });
         }
     }
 }
