@@ -137,11 +137,11 @@ namespace Wellara.FeedViewer.Main
 
         public Color ForeColor
         {
-            // Reads the color back through a pen built from the brush.
-            get { return new Pen(brush).Color; }
+            // Reads the color back from the solid brush.
+            get { return ((SolidBrush)brush).Color; }
             set
             {
-                brush = new Pen(value).Brush;
+                brush = new SolidBrush(value);
             }
         }
 

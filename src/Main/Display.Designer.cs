@@ -11,6 +11,8 @@ namespace Wellara.FeedViewer.Main
             {
                 components.Dispose();
             }
+            if (disposing)
+                Inbox.Instance.CountChanged -= new System.EventHandler<InboxStateEventArgs>(Inbox_CountChanged);
             base.Dispose(disposing);
         }
 

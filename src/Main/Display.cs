@@ -134,13 +134,14 @@ namespace Wellara.FeedViewer.Main
             InitializeComponent();
             labelStatus.Text = Misc.Text(2);
             // labelStatus auto-sizes to its text, so it has to be re-centred after every text
-            // change. A 62-pixel label in the 119-pixel control gets Left 28.
+            // or font change. A 62-pixel label in the 119-pixel control gets Left 28.
             labelStatus.Left = (this.Width - labelStatus.Width) / 2;
             // The designer fonts, Arial and Tahoma, stay in place when the preferred fonts are not
             // installed.
             if (Misc.IsFontAvailable("Segoe UI"))
             {
                 labelStatus.Font = new System.Drawing.Font("Segoe UI", 8.24f, FontStyle.Bold);
+                labelStatus.Left = (this.Width - labelStatus.Width) / 2;
             }
 
             if (Misc.IsFontAvailable("Segoe UI Lightweight"))
@@ -191,6 +192,9 @@ namespace Wellara.FeedViewer.Main
             // The body runs only when this call returns true.
             if (Misc.ThrowWhenExecuteOnForeground(this, ChangeMode, mode))
             {
+                // Only the no-feeds mode keeps the click that opens Preferences, and only once.
+                if (Parent is Main)
+                    labelStatus.Click -= new EventHandler(((Main)Parent).ShowPreferences);
                 if (mode == MainMode.NoFeeds)
                 {
                     ChangeMode(Mode.Notification);

@@ -228,6 +228,7 @@ namespace Wellara.FeedViewer.Main
             tme.dwFlags = TME_LEAVE | TME_HOVER | TME_NONCLIENT;
             tme.dwHoverTime = 100;
             tme.hwndTrack = this.Handle;
+            TrackMouseEvent(ref tme);
         }
 
         /// <summary>

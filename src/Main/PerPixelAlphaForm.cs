@@ -101,7 +101,9 @@ namespace Wellara.FeedViewer.Main
             set
             {
                 opacity = value;
-                SetBitmap(bitmap, opacity);
+                // Without a bitmap yet, the value waits for the first SetBitmap.
+                if (bitmap != null)
+                    SetBitmap(bitmap, opacity);
             }
         }
     }

@@ -85,6 +85,17 @@ namespace Wellara.FeedViewer.Main
             Inbox.Instance.CountChanged += this.Inbox_CountChanged;
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                Inbox.Instance.CountChanged -= this.Inbox_CountChanged;
+                this.timerLoop.Dispose();
+                this.timerMover.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
         private void Reader_Load(object sender, EventArgs e)
         {
             Inbox.Instance.CountChanged += this.Inbox_CountChanged;
@@ -172,6 +183,7 @@ namespace Wellara.FeedViewer.Main
                 this.view2.Top = 32;
                 this.view3.Top = 64;
                 this.view4.Top = 96;
+                return;
             }
 
             // A first row at rest marks the start of a scroll. The incoming row is parked 8 pixels
@@ -422,6 +434,7 @@ namespace Wellara.FeedViewer.Main
                     Y = this.view5.Top + this.view5.Height + 4;
                     g.DrawLine(p, new Point(X1, Y), new Point(X2, Y));
                 }
+                p.Dispose();
             }
         }
     }

@@ -129,29 +129,28 @@ namespace Wellara.FeedViewer.Preferences
                 // Must equal the bytes written below and be set before the request stream is
                 // opened.
                 request.ContentLength = requestData.Length;
-                Stream requestStream = request.GetRequestStream();
-                requestStream.Write(requestData, 0, requestData.Length);
-                requestStream.Close();
-                HttpWebResponse httpResponse = (HttpWebResponse) request.GetResponse();
-                Stream responseStream = httpResponse.GetResponseStream();
-                if (responseStream != null)
+                using (Stream requestStream = request.GetRequestStream())
+                    requestStream.Write(requestData, 0, requestData.Length);
+                using (HttpWebResponse httpResponse = (HttpWebResponse) request.GetResponse())
                 {
-                    string responseData = new StreamReader(responseStream).ReadToEnd();
-                    if (httpResponse.StatusCode != HttpStatusCode.OK)
+                    Stream responseStream = httpResponse.GetResponseStream();
+                    if (responseStream != null)
                     {
-                        throw new Exception("HTTP Error: {" + httpResponse.StatusDescription + "} Response: {" +
-                                            responseData + "}");
+                        string responseData = new StreamReader(responseStream).ReadToEnd();
+                        if (httpResponse.StatusCode != HttpStatusCode.OK)
+                        {
+                            throw new Exception("HTTP Error: {" + httpResponse.StatusDescription + "} Response: {" +
+                                                responseData + "}");
+                        }
                     }
                 }
-            }
-            catch (Exception)
-            {
-                // background task doesn't matter
-            }
-            finally
-            {
-                // In finally, so the window closes whether the send succeeds or throws.
+                // Only a sent feedback closes the window; after a failure the text stays for
+                // another try.
                 Close();
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
     }

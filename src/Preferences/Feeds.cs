@@ -21,6 +21,10 @@ internal sealed partial class Feeds : PreferencesControl {
 		if( disposing && components != null ) {
 			components.Dispose(  );
 		}
+		if( disposing && !DesignMode ) {
+			Kernel.Instance.DownloadStatusChanged -= Kernel_DownloadStatusChanged;
+			Subscription.Instance.Changed -= RefreshFeedList;
+		}
 		base.Dispose( disposing );
 	}
 
@@ -137,7 +141,8 @@ internal sealed partial class Feeds : PreferencesControl {
 								Kernel.Instance.AddHeadline( item );
 							}
 						}
-					} catch( Exception ) {
+					} catch( Exception ex ) {
+						MessageBox.Show( ex.Message, Misc.Text( 5 ), MessageBoxButtons.OK, MessageBoxIcon.Error );
 					}
 				}
 				else {
@@ -149,6 +154,7 @@ internal sealed partial class Feeds : PreferencesControl {
 						extractFeedUrls = new List<FeedLink>( Downloader.Instance.ExtractFeedUrls( uri, webRes.ContentType.ToLower(  ).Contains( "utf-8" ) ? Encoding.UTF8 : Encoding.Default, webRes.GetResponseStream(  ) ) );
 						ShowSelectDialog( extractFeedUrls, receiveNewOnly );
 					} catch( Exception ) {
+						MessageBox.Show( Misc.Text( Resources.NoFeedFromURLWarning ), Misc.Text( Resources.Error_caption ), MessageBoxButtons.OK, MessageBoxIcon.Information );
 					}
 				}
 			}
@@ -483,14 +489,14 @@ internal sealed partial class Feeds : PreferencesControl {
 								if( node.Attributes[ "title" ] != null ) {
 									//call method Subscription.AdFeed(Uri,name) to each feed.
 									Subscription.Instance.AddFeed( new Uri( node.Attributes[ "xmlUrl" ].Value ), node.Attributes[ "title" ].Value );
-									//next add the feed to the lisbox
-									listfeeds.Items.Add( node.Attributes[ "title" ].Value );
+									//next refresh the lisbox on its own thread
+									RefreshFeedList( this, EventArgs.Empty );
 									Kernel.Instance.Preferences_AddFeed( new Uri( node.Attributes[ "xmlUrl" ].Value ), node.Attributes[ "title" ].Value );
 								}
 								else {
 									Subscription.Instance.AddFeed( new Uri( node.Attributes[ "xmlUrl" ].Value ), node.Attributes[ "xmlUrl" ].Value );
-									//next add the feed to the lisbox
-									listfeeds.Items.Add( node.Attributes[ "xmlUrl" ].Value );
+									//next refresh the lisbox on its own thread
+									RefreshFeedList( this, EventArgs.Empty );
 									Kernel.Instance.Preferences_AddFeed( new Uri( node.Attributes[ "xmlUrl" ].Value ), node.Attributes[ "xmlUrl" ].Value );
 								}
 								if( node.Attributes[ "category" ] != null ) {

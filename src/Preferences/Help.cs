@@ -19,12 +19,12 @@ namespace Wellara.FeedViewer.Preferences
             {
                 if (DesignMode) return;
 
-                // c is always the last backslash, because a backslash found from index 80 onward
+                // c is always the last separator, because a separator found from index 80 onward
                 // can never come after it. The path therefore wraps before its final segment.
                 if (Settings.SettingsFile.Length > 80)
                 {
-                    int c = Math.Max(Settings.SettingsFile.LastIndexOf("\\"), Settings.SettingsFile.IndexOf("\\", 80));
-                    this.labelSettingsXmlLocation.Text = Settings.SettingsFile.Substring(0, c) + "\\\n" + Settings.SettingsFile.Substring(c, Settings.SettingsFile.Length - c);
+                    int c = Math.Max(Settings.SettingsFile.LastIndexOf(System.IO.Path.DirectorySeparatorChar), Settings.SettingsFile.IndexOf(System.IO.Path.DirectorySeparatorChar, 80));
+                    this.labelSettingsXmlLocation.Text = Settings.SettingsFile.Substring(0, c + 1) + "\n" + Settings.SettingsFile.Substring(c + 1, Settings.SettingsFile.Length - c - 1);
                     // The group grows by 17 pixels to fit the second line, so its designer height
                     // of 38 becomes 55.
                     groupSettings.Height = groupSettings.Height + 17;

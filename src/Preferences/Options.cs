@@ -330,7 +330,6 @@ namespace Wellara.FeedViewer.Preferences
             this.numericSearchInterval.Name = "numericSearchInterval";
             this.numericSearchInterval.Size = new System.Drawing.Size(51, 20);
             this.numericSearchInterval.TabIndex = 2;
-            this.numericSearchInterval.ValueChanged += new System.EventHandler(this.numericSearchInterval_ValueChanged);
             this.numericSearchInterval.Value = new decimal(new int[] {
             20,
             0,
@@ -392,9 +391,10 @@ namespace Wellara.FeedViewer.Preferences
             // unchecked and closing leaves UpdateMode as it was.
             if (Settings.Instance.UpdateMode != Settings.UpdateOptions.Auto)
                 radioAutoUpdate.Checked = false;
-            // Fires ValueChanged whenever the stored value differs from the current one, and that
-            // reschedules feed downloads immediately.
+            // The stored value is shown before ValueChanged is handled, so only a change by the
+            // user reschedules feed downloads.
             numericSearchInterval.Value = Settings.Instance.SearchInterval;
+            this.numericSearchInterval.ValueChanged += new System.EventHandler(this.numericSearchInterval_ValueChanged);
         }
 
         #region eventhandlery

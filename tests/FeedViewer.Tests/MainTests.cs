@@ -70,6 +70,13 @@ namespace Wellara.FeedViewer.Tests
                 Assert.Equal(Cursors.Hand, Status(main).Cursor);
                 Call(Status(main), typeof(Control), "OnClick", EventArgs.Empty);
                 Assert.True(Field<Form>(main, "preferences").Visible);
+
+                // Entered again and then left for another mode, the text opens nothing.
+                Field<Form>(main, "preferences").Close();
+                Field<Display>(main, "display").ChangeMode(Display.MainMode.NoFeeds);
+                Field<Display>(main, "display").ChangeMode(Display.MainMode.Offline);
+                Call(Status(main), typeof(Control), "OnClick", EventArgs.Empty);
+                Assert.False(Field<Form>(main, "preferences").Visible);
             }
         }
 

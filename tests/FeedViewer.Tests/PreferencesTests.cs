@@ -169,8 +169,14 @@ namespace Wellara.FeedViewer.Tests
             File.WriteAllText(opml, "<opml version=\"1.0\"><body><outline title=\"I1\" xmlUrl=\"" + site + "i1.xml\"/><outline xmlUrl=\"" + site + "i2.xml\"/></body></opml>");
             Open();
 
-            feeds.GetType().GetMethod("ImportSubscriptionAsync", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(feeds, new object[] { new OpenFileDialog { FileName = opml }, new CancelEventArgs() });
-            TestHost.WaitFor(() => Inbox.Instance.Count == 3);
+            // The import thread must leave the feed list to the window's thread.
+            Control.CheckForIllegalCrossThreadCalls = true;
+            try
+            {
+                feeds.GetType().GetMethod("ImportSubscriptionAsync", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(feeds, new object[] { new OpenFileDialog { FileName = opml }, new CancelEventArgs() });
+                TestHost.WaitFor(() => Inbox.Instance.Count == 3);
+            }
+            finally { Control.CheckForIllegalCrossThreadCalls = false; }
             Assert.Equal("I1", Subscription.Instance[new Uri(site + "i1.xml")].Name);
             Assert.True(Subscription.Instance.IsSubscribedFeed(new Uri(site + "i2.xml")));
             Assert.Equal(new[] { "i1a", "i1b", "i2a" }, Titles());

@@ -24,6 +24,9 @@ namespace Wellara.FeedViewer.Tests
         {
             MainTests.Prepare();
             Settings.Instance.ShowTrayIcon = false;
+            // An opacity set before any bitmap waits for one.
+            using (var form = new PerPixelAlphaForm())
+                typeof(PerPixelAlphaForm).GetProperty("Opacity", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(form, (byte)255);
             using (var main = MainTests.Open())
             {
                 var menu = MainTests.Field<Main.Menu>(main, "menu");

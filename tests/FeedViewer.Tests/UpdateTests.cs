@@ -93,6 +93,16 @@ namespace Wellara.FeedViewer.Tests
             Raise(help.Controls.Find("labelSettingsXmlLocation", true)[0], "OnClick", EventArgs.Empty);
             TestHost.WaitFor(() => File.Exists(log) && File.ReadAllLines(log).Contains(Settings.SettingsFile));
             Assert.Contains("http://feedviewer.example/", File.ReadAllLines(log));
+
+            // A settings path over 80 characters wraps before the file name.
+            var dir = Path.Combine(TestHost.Scratch, new string('d', 80));
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", dir);
+            try
+            {
+                var text = new Help().Controls.Find("labelSettingsXmlLocation", true)[0].Text;
+                Assert.Equal(Path.Combine(dir, "Feed Viewer") + Path.DirectorySeparatorChar + "\nsettings.xml", text);
+            }
+            finally { Environment.SetEnvironmentVariable("XDG_DATA_HOME", TestHost.Scratch); }
         }
     }
 }
