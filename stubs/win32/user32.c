@@ -1,7 +1,7 @@
-/* Stands in for Windows' user32.dll and gdi32.dll: the calls that Win32, MouseWheelHooker and
-   MouseMoveForm make. Built by src/FeedViewer.csproj into libuser32.so beside FeedViewer.exe;
-   its .exe.config maps gdi32.dll here. Handles are real allocations, nothing is drawn, and a
-   hook is kept but never called back. */
+/* Stands in for Windows' user32.dll and gdi32.dll: the calls that Win32, MouseWheelHooker,
+   MouseMoveForm and MouseTrackForm make. Built by src/FeedViewer.csproj into libuser32.so
+   beside FeedViewer.exe; its .exe.config maps gdi32.dll here. Handles are real allocations,
+   nothing is drawn, and a hook is kept but never called back. */
 #include <stdlib.h>
 #include <dlfcn.h>
 
@@ -74,3 +74,4 @@ long CallNextHookEx(void *hhk, int nCode, unsigned long wParam, long lParam) { r
 
 long SendMessage(void *hwnd, unsigned msg, unsigned long wParam, long lParam) { return 0; }
 int ReleaseCapture(void) { return 1; }
+int TrackMouseEvent(void *lpEventTrack) { return lpEventTrack != NULL; }
