@@ -101,7 +101,7 @@ namespace Wellara.FeedViewer
             try
             {
                 //Try to download new version
-                WebClient Client = new WebClient();
+                using WebClient Client = new WebClient();
 
                 //Ensure rights write in application dir
                 FileIOPermission permission = new FileIOPermission(FileIOPermissionAccess.AllAccess, (Path.GetDirectoryName(Application.ExecutablePath)));
