@@ -370,9 +370,9 @@ namespace Wellara.FeedViewer
 
         /// <summary>
         /// Removes from whichever list holds the item. The event is raised only if something was
-        /// removed.
+        /// removed, and the result says whether it was.
         /// </summary>
-        internal void Delete(Headline headline)
+        internal bool Delete(Headline headline)
         {
             bool change = false;
 
@@ -395,6 +395,7 @@ namespace Wellara.FeedViewer
             {
                 this.StateChangedCheckDelete();
             }
+            return change;
         }
 
         /// <summary>
@@ -510,9 +511,7 @@ namespace Wellara.FeedViewer
 
         public bool Remove(Headline item)
         {
-            bool found = Contains(item);
-            Delete(item);
-            return found;
+            return Delete(item);
         }
 
         #endregion
