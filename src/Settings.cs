@@ -72,37 +72,35 @@ namespace Wellara.FeedViewer
 
         #endregion
 
-        Notify al;
+        Notify error;
         internal event Notify Error
         {
             // Adds the handler with a compare-and-swap retry loop so concurrent subscribers do not
             // lose each other's delegates.
             add
             {
-                Notify mgr;
+                Notify current;
                 Notify comparand;
                 do
                 {
-                    mgr = this.al;
-                    comparand = mgr;
-                    Notify value2 = (Notify)Delegate.Combine(comparand, value);
-                    mgr = System.Threading.Interlocked.CompareExchange<Notify>(ref this.al, value2, comparand);
+                    comparand = this.error;
+                    Notify combined = (Notify)Delegate.Combine(comparand, value);
+                    current = System.Threading.Interlocked.CompareExchange<Notify>(ref this.error, combined, comparand);
                 }
-                while (mgr != comparand);
+                while (current != comparand);
             }
             // Same lock-free retry loop as add, for removal.
             remove
             {
-                Notify mgr;
+                Notify current;
                 Notify comparand;
                 do
                 {
-                    mgr = this.al;
-                    comparand = mgr;
-                    Notify value2 = (Notify)Delegate.Remove(comparand, value);
-                    mgr = System.Threading.Interlocked.CompareExchange<Notify>(ref this.al, value2, comparand);
+                    comparand = this.error;
+                    Notify remaining = (Notify)Delegate.Remove(comparand, value);
+                    current = System.Threading.Interlocked.CompareExchange<Notify>(ref this.error, remaining, comparand);
                 }
-                while (mgr != comparand);
+                while (current != comparand);
             }
         }
 
@@ -170,7 +168,6 @@ namespace Wellara.FeedViewer
                     if (doc.DocumentElement.Name == "settings")
                     {
 
-                        XmlSerializer serializer = new XmlSerializer(typeof(String));
                         List<Feed> temp = new List<Feed>();
                         Dictionary<Uri, List<Category>> cattemp = new Dictionary<Uri, List<Category>>();
 
@@ -233,9 +230,7 @@ namespace Wellara.FeedViewer
                                         Wellara.FeedViewer.Sync.Client.Instance.Load(link, spacesid);
                                     }
 
-                                    DateTime? ndate = date;
-                                    Uri nfeedurl = feed;
-                                    Headline head = new Headline(link, title, null, null, nfeedurl, null, null, null, null, null, ndate, null);
+                                    Headline head = new Headline(link, title, null, null, feed, null, null, null, null, null, date, null);
                                     Read.Instance.Load(head);
                                 }
                             }
@@ -778,8 +773,8 @@ namespace Wellara.FeedViewer
             {
                 // Errors are only reported when a handler is attached; otherwise a failed save is
                 // silent.
-                if (al != null)
-                    al(NotifyLevel.Error, Misc.Text(9), Misc.Text(14) + " " + e.Message);
+                if (error != null)
+                    error(NotifyLevel.Error, Misc.Text(9), Misc.Text(14) + " " + e.Message);
             }
         }
 
