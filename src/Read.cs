@@ -184,8 +184,7 @@ namespace Wellara.FeedViewer
 	/// </summary>
 	internal void Remove(string url)
 	{
-            Uri feedUri = new Uri(url);
-            Remove(feedUri);
+            Remove(new Uri(url));
 	}
 
 	/// <summary>
@@ -227,10 +226,10 @@ namespace Wellara.FeedViewer
 
 	internal bool IsRead(string link)
 	{
-		Uri feedUri = new Uri(link);
+		Uri linkUri = new Uri(link);
 		lock (treeLink)
 		{
-			return treeLink.ContainsKey(feedUri);
+			return treeLink.ContainsKey(linkUri);
 		}
 	}
 
