@@ -78,13 +78,13 @@ namespace Wellara.FeedViewer
 		/// </summary>
 		internal bool IsFeedContentType( string contentType )
 		{
-			List<string> notExcept = new List<string>() { "text/xml", "application/xml", "application/rss+xml", "application/atom+xml" };
+			List<string> feedTypes = new List<string>() { "text/xml", "application/xml", "application/rss+xml", "application/atom+xml" };
 			if( contentType.Contains(";") )
 			{
 				contentType = contentType.Substring( 0, contentType.IndexOf( ";" ) );
 			}
 
-			return notExcept.Contains(contentType);
+			return feedTypes.Contains(contentType);
 		}
 		
 		/// <summary>
@@ -98,7 +98,6 @@ namespace Wellara.FeedViewer
 
 			try
 			{
-				XmlDocument xmlFeed = new XmlDocument();
 				HttpWebRequest request = (HttpWebRequest)WebRequest.Create( feedUrl );
 				request.Proxy = WebRequest.DefaultWebProxy;
 				request.CachePolicy = new System.Net.Cache.HttpRequestCachePolicy( System.Net.Cache.HttpRequestCacheLevel.NoCacheNoStore );
