@@ -68,7 +68,7 @@ namespace Wellara.FeedViewer.Sync
         /// <summary>
         /// Počet sekund, než se zpráva odešle na server.
         /// </summary>
-        private int waitBeforeUploadUrl = 5;
+        private int waitBeforeUploadUrl = waitBeforeUploadUrlInterval;
 
         /// <summary>
         /// Sedý url adresy příspěvků (používá se při nahrávání URL na server)
