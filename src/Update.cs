@@ -101,14 +101,14 @@ namespace Wellara.FeedViewer
             try
             {
                 //Try to download new version
-                using WebClient Client = new WebClient();
+                using WebClient client = new WebClient();
 
                 //Ensure rights write in application dir
                 FileIOPermission permission = new FileIOPermission(FileIOPermissionAccess.AllAccess, (Path.GetDirectoryName(Application.ExecutablePath)));
                 permission.Demand();
 
-                Client.Proxy = System.Net.WebRequest.DefaultWebProxy;
-                Client.Credentials = CredentialCache.DefaultCredentials;
+                client.Proxy = System.Net.WebRequest.DefaultWebProxy;
+                client.Credentials = CredentialCache.DefaultCredentials;
 
                 String url = "http://feedviewer.wellara.net/releases/" + latest.ToString() + ".zip";
                 String download = Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), latest.ToString() + ".zip");
@@ -116,7 +116,7 @@ namespace Wellara.FeedViewer
                 if (File.Exists(download))
                     File.Delete(download);
 
-                Client.DownloadFile(url, download);
+                client.DownloadFile(url, download);
 
                 String outdir = Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), latest.ToString());
 
