@@ -139,33 +139,33 @@ namespace Wellara.FeedViewer.Main
                 menuItemShow.Index = 0;
                 menuItemShow.Text = Misc.Text(10);
                 menuItemShow.DefaultItem = true;
-                menuItemShow.Click += new System.EventHandler(this.menuItem1_Click);
+                menuItemShow.Click += new System.EventHandler(this.menuItemShow_Click);
 
                 MenuItem menuItemOptions = new MenuItem();
                 menuItemOptions.Index = 0;
                 menuItemOptions.Text = Misc.Text(11);
-                menuItemOptions.Click += new System.EventHandler(this.menuItem2_Click);
+                menuItemOptions.Click += new System.EventHandler(this.menuItemOptions_Click);
 
-                MenuItem menuItemAbout = new MenuItem();
-                menuItemAbout.Index = 0;
-                menuItemAbout.Text = Misc.Text(12);
-                menuItemAbout.Click += new System.EventHandler(this.menuItem3_Click);
+                MenuItem menuItemExit = new MenuItem();
+                menuItemExit.Index = 0;
+                menuItemExit.Text = Misc.Text(12);
+                menuItemExit.Click += new System.EventHandler(this.menuItemExit_Click);
 
                 MenuItem menuItemHide = new MenuItem();
                 menuItemHide.Checked = true;
                 menuItemHide.Index = 0;
                 menuItemHide.Text = Misc.Text(13);
-                menuItemHide.Click += new System.EventHandler(this.menuItem4_Click);
+                menuItemHide.Click += new System.EventHandler(this.menuItemHide_Click);
 
                 MenuItem menuItemMinimalize = new MenuItem();
                 menuItemMinimalize.Index = 0;
                 menuItemMinimalize.Text = Misc.Text(47);
-                menuItemMinimalize.Click += new System.EventHandler(this.menuItem5_Click);
+                menuItemMinimalize.Click += new System.EventHandler(this.menuItemMinimalize_Click);
 
                 MenuItem menuItemReset = new MenuItem();
                 menuItemReset.Index = 0;
                 menuItemReset.Text = Misc.Text(7);
-                menuItemReset.Click += new System.EventHandler(this.menuItem6_Click);
+                menuItemReset.Click += new System.EventHandler(this.menuItemReset_Click);
 
                 ContextMenu contextMenu = new ContextMenu();
                 contextMenu.MenuItems.AddRange(new MenuItem[] {
@@ -174,7 +174,7 @@ namespace Wellara.FeedViewer.Main
                 menuItemReset,
                 menuItemOptions,
                 menuItemMinimalize,
-                menuItemAbout});
+                menuItemExit});
 
                 tray.ContextMenu = contextMenu;
             }
@@ -240,7 +240,7 @@ namespace Wellara.FeedViewer.Main
                 this.Width = 126;
 
             menu = new Menu(this, this.Left + this.Width, this.Top);
-            menu.FormClosed += new FormClosedEventHandler(menuItem3_Click);
+            menu.FormClosed += new FormClosedEventHandler(menuItemExit_Click);
             menu.Options += () => ShowPreferences();
             menu.Minimalize += () => Minimize();
         }
@@ -266,33 +266,33 @@ namespace Wellara.FeedViewer.Main
             }
         }
 
-        private void menuItem1_Click(object sender, System.EventArgs e)
+        private void menuItemShow_Click(object sender, System.EventArgs e)
         {
             SetFocus();
         }
 
-        private void menuItem2_Click(object sender, System.EventArgs e)
+        private void menuItemOptions_Click(object sender, System.EventArgs e)
         {
             ShowPreferences();
         }
 
-        private void menuItem3_Click(object sender, System.EventArgs e)
+        private void menuItemExit_Click(object sender, System.EventArgs e)
         {
             Close();
         }
 
-        private void menuItem4_Click(object sender, System.EventArgs e)
+        private void menuItemHide_Click(object sender, System.EventArgs e)
         {
             Settings.Instance.ShowTrayIcon = false;
             TrayHide();
         }
 
-        private void menuItem5_Click(object sender, System.EventArgs e)
+        private void menuItemMinimalize_Click(object sender, System.EventArgs e)
         {
             Minimize();
         }
 
-        private void menuItem6_Click(object sender, System.EventArgs e)
+        private void menuItemReset_Click(object sender, System.EventArgs e)
         {
             Top   = 20;
             Left  = 20;
@@ -573,7 +573,7 @@ namespace Wellara.FeedViewer.Main
         void Instance_HeadlinesUploaded(object sender, SpacesUploadEventArgs e)
         {
             if (Settings.Instance.ShowApplicationEvents)
-                this.Notify("Feed Viewer Server", Misc.Text(40) + " (" + e.Count + ")");
+                this.Notify(Client.Name, Misc.Text(40) + " (" + e.Count + ")");
         }
 
         internal void Main_MouseWheel(object sender, MouseEventArgs e)
