@@ -15,8 +15,8 @@ namespace Wellara.FeedViewer.Main
         internal event Action Options;
         internal event Action Minimalize;
         Main main;
-        System.Windows.Forms.Timer timer1 = new System.Windows.Forms.Timer();
-        System.Windows.Forms.Timer timer2 = new System.Windows.Forms.Timer();
+        System.Windows.Forms.Timer timerFade = new System.Windows.Forms.Timer();
+        System.Windows.Forms.Timer timerClose = new System.Windows.Forms.Timer();
 
         int spin = 1;
         
@@ -26,11 +26,11 @@ namespace Wellara.FeedViewer.Main
               MaximizeBox = false;
             MinimizeBox = false;
 
-            timer1.Interval = 25;
-            timer1.Tick += new EventHandler(timer1_Tick);
+            timerFade.Interval = 25;
+            timerFade.Tick += new EventHandler(timerFade_Tick);
 
-            timer2.Interval = 500;
-            timer2.Tick += new EventHandler(timer2_Tick);
+            timerClose.Interval = 500;
+            timerClose.Tick += new EventHandler(timerClose_Tick);
 
 
             Load += new EventHandler(Menu_Load);
@@ -64,15 +64,15 @@ namespace Wellara.FeedViewer.Main
             if (e.Y <= 20)
             {
                 // Timers stop before Close so no tick runs against the closed form.
-                timer1.Stop();
-                timer2.Stop();
+                timerFade.Stop();
+                timerClose.Stop();
                 Close();
             }
             else if (e.Y >= 21 && e.Y <= 40)
             {
                 spin = -1;
-                timer1.Start();
-                timer2.Stop();
+                timerFade.Start();
+                timerClose.Stop();
                 if (Minimalize != null)
                     Minimalize();
                 // Keeps hover from showing the menu again until the fade-out reaches zero and
@@ -122,11 +122,11 @@ namespace Wellara.FeedViewer.Main
 
         internal void BeginClose()
         {
-            timer2.Start();
+            timerClose.Start();
             TopMost = false;
         }
 
-        void timer1_Tick(object sender, EventArgs e)
+        void timerFade_Tick(object sender, EventArgs e)
         {
             // At 25 ms per tick, 255 / 15 gives 17 steps, so a full fade takes about 425 ms.
             byte opacStep = 15;
@@ -137,7 +137,7 @@ namespace Wellara.FeedViewer.Main
                 if (Opacity + opacStep <= 255)
                     Opacity += opacStep;
                 else
-                    timer1.Stop();
+                    timerFade.Stop();
             }
             else if (spin < 0)
             {
@@ -147,7 +147,7 @@ namespace Wellara.FeedViewer.Main
                     Opacity -= opacStep;
                 else
                 {
-                    timer1.Stop();
+                    timerFade.Stop();
                     Opacity = 0;
                     minimalized = false;
                 }
@@ -158,22 +158,22 @@ namespace Wellara.FeedViewer.Main
 
         bool cursorIn;
         bool minimalized;
-        void timer2_Tick(object sender, EventArgs e)
+        void timerClose_Tick(object sender, EventArgs e)
         {
             // One-shot: fades out 500 ms after the pointer leaves, unless it has come back in the
             // meantime.
-            timer2.Stop();
+            timerClose.Stop();
             spin = -1;
             if (!cursorIn)
-                timer1.Start();
+                timerFade.Start();
         }
 
         internal void BeginShow()
         {
             // Cancels a pending delayed fade-out.
-            timer2.Stop();
+            timerClose.Stop();
             spin = 1;
-            timer1.Start();
+            timerFade.Start();
             TopMost = true;
         }
 
