@@ -100,7 +100,7 @@ namespace Wellara.FeedViewer.Main
         {
             if (Headline != null)
             {
-                e.Graphics.DrawString(Headline.Title, font, brush, (RectangleF)new Rectangle(Location, Size), StringFormat.GenericDefault);
+                e.Graphics.DrawString(Headline.Title, font, brush, new Rectangle(Location, Size), StringFormat.GenericDefault);
             }
         }       
 

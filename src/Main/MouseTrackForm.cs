@@ -119,7 +119,7 @@ namespace Wellara.FeedViewer.Main
         /// <param name="e"></param>
         private void MouseTrackForm_ControlAdded(object sender, ControlEventArgs e)
         {
-            Control control = (Control)e.Control;
+            Control control = e.Control;
             control.MouseEnter += new EventHandler(this.MouseTrackForm_MouseEnter);
             control.MouseLeave += new EventHandler(this.MouseTrackForm_MouseLeave);
             
@@ -132,7 +132,7 @@ namespace Wellara.FeedViewer.Main
         /// <param name="e"></param>
         private void MouseTrackForm_ControlRemoved(object sender, ControlEventArgs e)
         {
-            Control control = (Control)e.Control;
+            Control control = e.Control;
             control.MouseEnter -= new EventHandler(this.MouseTrackForm_MouseEnter);
             control.MouseLeave -= new EventHandler(this.MouseTrackForm_MouseLeave);
         }

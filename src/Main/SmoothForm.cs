@@ -32,9 +32,9 @@ namespace Wellara.FeedViewer.Main
         
         private void timerFormOpacity_Tick(object sender, EventArgs e)
         {
-            string a = timerFormOpacity.Tag.ToString();
+            string state = timerFormOpacity.Tag.ToString();
             double? final = null;
-            if (a == "starting")
+            if (state == "starting")
             {
                 if (Settings.Instance.InactiveTransparency)
                 {
@@ -45,11 +45,11 @@ namespace Wellara.FeedViewer.Main
                 {
                     final = 1.0;
                 }
-            } else if(a == "restoring") {
+            } else if(state == "restoring") {
                 final = 1.0;
-            } else if(a == "closing" || a == "minimalizing") {
+            } else if(state == "closing" || state == "minimalizing") {
                 final = 0;
-            } else if(a == "deactivating") {
+            } else if(state == "deactivating") {
                 final = 0.8;
             }
 
