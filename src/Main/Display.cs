@@ -113,12 +113,12 @@ namespace Wellara.FeedViewer.Main
                     // The margin grows by one pixel per step above 4 on the left and right,
                     // keeping the reader centred in the 119-pixel control. For value 7: Left 3,
                     // Top 26, Width 113.
-                    reader.Left = value - 4;
-                    reader.Top = 29 - (value - 4);
-                    reader.Width = 119 - ((value - 4) * 2);
+                    reader.Left = value - outsideBorder;
+                    reader.Top = 29 - (value - outsideBorder);
+                    reader.Width = 119 - ((value - outsideBorder) * 2);
 
-                    labelFeed.Left = value - 4;
-                    labelCount.Left = value - 4;
+                    labelFeed.Left = value - outsideBorder;
+                    labelCount.Left = value - outsideBorder;
                 }
             }
         }
