@@ -188,7 +188,7 @@ internal sealed partial class Feeds : PreferencesControl {
 			};
 			for( int i = 0; i < feeds.Count; i++ ) {
 				FeedLink item = feeds[ i ];
-				CommandLink commandLink1 = new CommandLink {
+				CommandLink commandLink = new CommandLink {
 					Name = "commandLink" + i,
 					Size = new System.Drawing.Size( 500, 50 ),
 					Location = new System.Drawing.Point( 2, ( i * 50 ) + 2 ),
@@ -200,8 +200,8 @@ internal sealed partial class Feeds : PreferencesControl {
 					CausesValidation = receiveNewOnly,
 					Tag = dialogForm
 				};
-				commandLink1.Click += CommandLink_Click;
-				dialogForm.Controls.Add( commandLink1 );
+				commandLink.Click += CommandLink_Click;
+				dialogForm.Controls.Add( commandLink );
 			}
 			dialogForm.Show(  );
 		}
@@ -541,12 +541,12 @@ internal sealed partial class Feeds : PreferencesControl {
 	}
 
 	private void exportSubscription( object sender, EventArgs e ) {
-		SaveFileDialog ofd = new SaveFileDialog(  );
-		ofd.FileName = "feed-viewer-subscriptions";
-		ofd.DefaultExt = "xml";
-		ofd.Filter = "Soubor OPML s příponou XML|*.xml|Soubor OPML s příponou OPML|*.opml";
-		ofd.FileOk += exportSubscription;
-		ofd.ShowDialog(  );
+		SaveFileDialog sfd = new SaveFileDialog(  );
+		sfd.FileName = "feed-viewer-subscriptions";
+		sfd.DefaultExt = "xml";
+		sfd.Filter = "Soubor OPML s příponou XML|*.xml|Soubor OPML s příponou OPML|*.opml";
+		sfd.FileOk += exportSubscription;
+		sfd.ShowDialog(  );
 	}
 
 	private void exportSubscription( object sender, CancelEventArgs e ) {
@@ -624,7 +624,7 @@ internal sealed partial class Feeds : PreferencesControl {
 			labelNoCategories.Text = "Pro určení položek nejprve vyberte kanál";
 			buttonSelectAll.Text = "Označit vše";
 			buttonDeselectAll.Text = "Neoznačit nic";
-			vtext.Image = (System.Drawing.Image)Resources.vtext_cz;
+			vtext.Image = Resources.vtext_cz;
 			ResumeLayout( false );
 		}
 	}

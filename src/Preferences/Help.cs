@@ -41,8 +41,7 @@ namespace Wellara.FeedViewer.Preferences
         {
             // Opening the file is queued to the thread pool so that the click handler returns at
             // once.
-            System.Threading.WaitCallback w = new System.Threading.WaitCallback(settingsXmlLocation_Click);
-            System.Threading.ThreadPool.QueueUserWorkItem(w);
+            System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(settingsXmlLocation_Click));
         }
 
         private void settingsXmlLocation_Click(object state)
@@ -52,8 +51,7 @@ namespace Wellara.FeedViewer.Preferences
 
         private void linkSendFeedback_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            Feedback f = new Feedback();
-            f.Show();
+            new Feedback().Show();
         }
 
         private void linkHomepage_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
