@@ -211,7 +211,7 @@ internal sealed partial class Feeds {
 		// 
 		// pictureLogo
 		// 
-		this.pictureLogo.Image = ( (System.Drawing.Image)( Resources.logo ) );
+		this.pictureLogo.Image = Resources.logo;
 		this.pictureLogo.ImeMode = System.Windows.Forms.ImeMode.NoControl;
 		this.pictureLogo.Location = new System.Drawing.Point( 190, 10 );
 		this.pictureLogo.Name = "pictureLogo";
@@ -316,7 +316,7 @@ internal sealed partial class Feeds {
 		// 
 		// vtext
 		// 
-		this.vtext.Image = ( (System.Drawing.Image)( Resources.vtext_en ) );
+		this.vtext.Image = Resources.vtext_en;
 		this.vtext.Location = new System.Drawing.Point( 4, 17 );
 		this.vtext.Name = "vtext";
 		this.vtext.Size = new System.Drawing.Size( 26, 58 );
