@@ -489,14 +489,10 @@ internal sealed partial class Feeds : PreferencesControl {
 								if( node.Attributes[ "title" ] != null ) {
 									//call method Subscription.AdFeed(Uri,name) to each feed.
 									Subscription.Instance.AddFeed( new Uri( node.Attributes[ "xmlUrl" ].Value ), node.Attributes[ "title" ].Value );
-									//next refresh the lisbox on its own thread
-									RefreshFeedList( this, EventArgs.Empty );
 									Kernel.Instance.Preferences_AddFeed( new Uri( node.Attributes[ "xmlUrl" ].Value ), node.Attributes[ "title" ].Value );
 								}
 								else {
 									Subscription.Instance.AddFeed( new Uri( node.Attributes[ "xmlUrl" ].Value ), node.Attributes[ "xmlUrl" ].Value );
-									//next refresh the lisbox on its own thread
-									RefreshFeedList( this, EventArgs.Empty );
 									Kernel.Instance.Preferences_AddFeed( new Uri( node.Attributes[ "xmlUrl" ].Value ), node.Attributes[ "xmlUrl" ].Value );
 								}
 								if( node.Attributes[ "category" ] != null ) {
