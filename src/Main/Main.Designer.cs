@@ -417,7 +417,8 @@ namespace Wellara.FeedViewer.Main
                 string feedname;
                 for (int i = 0; i < Inbox.Instance.Count; i++)
                 {
-                    feedname = Inbox.Instance[i].FeedName;
+                    bool prior = i < Inbox.Instance.CountPrior;
+                    feedname = Inbox.Instance[prior ? i : i - Inbox.Instance.CountPrior, prior].FeedName;
                     if (!trayTips.Contains(feedname))
                         trayTips.Add(feedname, "0");
                     trayTips[feedname] = int.Parse(trayTips[feedname].ToString()) + 1;
@@ -427,8 +428,8 @@ namespace Wellara.FeedViewer.Main
 
                 text = text.Substring(0, text.Length - 1);
 
-                trayKnownCount = Inbox.Instance.CountCurrent;
-                tray.ShowBalloonTip(1, "(" + Inbox.Instance.CountCurrent + ")", text, ToolTipIcon.Info);
+                trayKnownCount = Inbox.Instance.Count;
+                tray.ShowBalloonTip(1, "(" + Inbox.Instance.Count + ")", text, ToolTipIcon.Info);
                 tray.Tag = trayIconInformation.newsCount;
             }
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Wellara.FeedViewer.Main;
@@ -267,9 +268,25 @@ namespace Wellara.FeedViewer.Tests
         public void TrayMenuAndKeysDoWhatTheySay()
         {
             File.Delete(TestHost.BrowserLog);
-            using (var main = Start(null))
+            var site = TestHost.Serve("prior.xml", TestHost.Rss("Prior", "http://prior.example/", "p1", "p2"), "low.xml", TestHost.Rss("Low", "http://low.example/", "l1", "l2", "l3"));
+            Prepare(new Uri(site + "prior.xml"), new Uri(site + "low.xml"));
+            Subscription.Instance[new Uri(site + "prior.xml")].Prior = true;
+            Settings.Instance.ShowNewsNotify = true;
+            using (var main = Open())
             {
                 var tray = Field<NotifyIcon>(main, "tray");
+                // The news balloon names prior and low feeds, each with its own count, and stays
+                // away while nothing is new; a new prior headline brings it back.
+                Form balloon = null;
+                TestHost.WaitFor(() => (balloon = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "BalloonWindow")) != null);
+                Assert.Equal("(5)", Field<string>(balloon, "title"));
+                Assert.Equal("Low (3)\nPrior (2)", Field<string>(balloon, "text"));
+                tray.Tag = null;
+                Call(main, typeof(Main.Main), "TrayMeetNews");
+                Assert.Null(tray.Tag);
+                Inbox.Instance.Add(new Headline(new Uri("http://prior.example/p3"), "p3", feedUrl: new Uri(site + "prior.xml"), feedName: "Prior"));
+                Call(main, typeof(Main.Main), "TrayMeetNews");
+                Assert.Contains(Application.OpenForms.Cast<Form>(), f => f.GetType().Name == "BalloonWindow" && Field<string>(f, "title") == "(6)");
                 MenuItem Item(int text) { foreach (MenuItem item in tray.ContextMenu.MenuItems) if (item.Text == Misc.Text(text)) return item; return null; }
                 Item(7).PerformClick();
                 Assert.Equal(new Point(20, 20), main.Location);
